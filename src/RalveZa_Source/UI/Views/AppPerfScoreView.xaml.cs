@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace RalveZa.UI.Views
+{
+    /// <summary>
+    /// Interaction logic for AppPerfScoreView.xaml
+    /// </summary>
+    public partial class AppPerfScoreView : UserControl
+    {
+        public AppPerfScoreView()
+        {
+        }
+    }
+}
