@@ -1,11 +1,9 @@
 using Caliburn.Micro;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Strings;
-using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Text;
 using System.Windows;
-using Windows.UI.Notifications;
 
 namespace RalveZa.UI.Models
 {

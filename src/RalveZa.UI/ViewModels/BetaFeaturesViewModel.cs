@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using Dell.Asimov.Logger;
+using Torritix.Asimov.Logger;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Services;
 using System;

@@ -3,7 +3,6 @@ using Torritix.Asimov.Logger;
 using RalveZa.Client;
 using RalveZa.Contract;
 using RalveZa.Contract.Settings;
-using Serialize.Linq.Nodes;
 using System;
 using ILog = Torritix.Asimov.Logger.ILog;
 using LogManager = Torritix.Asimov.Logger.LogManager;
