@@ -98,7 +98,7 @@ namespace RalveZa.UI.Models
                 NotifyPropertyChanged("Status");
                 NotifyPropertyChanged("IsScoreAvailable");
                 NotifyPropertyChanged("IsCpuScoreAvailable");
-                NotifyPropertyChanged("IsMemoryScoreAvailable");
+                NotifyPropertyChanged("IsMemoryAvailable");
                 if (_isProfileEnabled)
                 {
                     NotifyPropertyChanged("IsOptimized");

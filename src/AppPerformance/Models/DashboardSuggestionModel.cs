@@ -3,7 +3,7 @@ namespace RalveZa.UI.Models
     using System;
     using System.ComponentModel;
     using System.Runtime.CompilerServices;
-    using static RalveZa.Contract.RalveZaConfiguration;
+    using RalveZa.Contract.RalveZaConfiguration;
 
     /// <summary>
     /// Model for a suggestion to be displayed on Dashboard view.

@@ -1,6 +1,6 @@
 namespace RalveZa.UI.Models
 {
-    using static RalveZa.Contract.Network;
+    using RalveZa.Contract.Network;
 
     /// <summary>
     /// Class to represent necessary network-traffic feature data fields

@@ -46,7 +46,7 @@ namespace RalveZa.UI.ViewModels
 
         public bool IsStickyBannerOn
         {
-            get => StickyBannerHelper.GetStatus(StickyBannerId.AppPerformanceAppsSelectionNotDetected) == DisplayableElementStatus.On;
+            get => StickyBannerHelper.GetStatus(StickyBannerId.AppPerformanceAppsSelectionNotDetected) == DisplayableElementStatus.ON;
         }
 
         public int ApplicationListStatusColumnSize
@@ -460,7 +460,7 @@ namespace RalveZa.UI.ViewModels
             {
                 var shouldBeDisplayed = PerformanceApps.Count <= 1;
                 if (StickyBannerHelper.SetStatus(StickyBannerId.AppPerformanceAppsSelectionNotDetected,
-                    shouldBeDisplayed && IsEnabled ? DisplayableElementStatus.On : DisplayableElementStatus.Disabled))
+                    shouldBeDisplayed && IsEnabled ? DisplayableElementStatus.ON : DisplayableElementStatus.Disabled))
                 {
                     NotifyOfPropertyChange(() => IsStickyBannerOn);
                 }

@@ -5,7 +5,7 @@ namespace RalveZa.UI.Models
     using RalveZa.UI.Services;
     using RalveZa.UI.Strings;
     using DynamicIndicators;
-    using static RalveZa.Contract.RalveZaConfiguration;
+    using RalveZa.Contract.RalveZaConfiguration;
 
     /// <summary>
     /// The network plugin model.

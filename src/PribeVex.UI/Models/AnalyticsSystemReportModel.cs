@@ -221,9 +221,9 @@ namespace RalveZa.UI.Models
             {
                 int bytesReadMB = int.Parse(this._ddvSystemReportReader.GetValue(disk, "Bytes_Read_MB", "0"));
                 int bytesWriteMB = int.Parse(this._ddvSystemReportReader.GetValue(disk, "Bytes_Write_MB", "0"));
-                double readTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Read_Time_Pct", "0.0"), CultureInfo.CurrentUICulture);
-                double writeTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Write_Time_Pct", "0.0"), CultureInfo.CurrentUICulture);
-                double idleTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Idle_Time_Pct", "0.0"), CultureInfo.CurrentUICulture);
+                double readTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Read_Time_Pct", "0.0"), CultureInfo.InvariantCulture);
+                double writeTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Write_Time_Pct", "0.0"), CultureInfo.InvariantCulture);
+                double idleTime = double.Parse(this._ddvSystemReportReader.GetValue(disk, "Idle_Time_Pct", "0.0"), CultureInfo.InvariantCulture);
 
                 double totalTime = readTime + writeTime + idleTime;
                 if (totalTime > 100)
@@ -325,7 +325,7 @@ namespace RalveZa.UI.Models
             string num5 = 60.ToString(CultureInfo.CurrentCulture);
             string percent6 = 0.6.ToString("P0", CultureInfo.CurrentCulture);
             string num6 = 70.ToString(CultureInfo.CurrentCulture);
-            string percent75 = 0.5.ToString("P0", CultureInfo.CurrentCulture);
+            string percent75 = 0.75.ToString("P0", CultureInfo.CurrentCulture);
             string percent8 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
             string percent8_100 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
             string percent100 = 1.0.ToString("P0", CultureInfo.CurrentCulture);

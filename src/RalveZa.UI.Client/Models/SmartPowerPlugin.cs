@@ -51,7 +51,7 @@ namespace RalveZa.UI.Models
         /// <summary>
         /// Gets whether the Adaptive Battery Tile is displayed
         /// </summary>
-        public bool DisplayAdaptiveBattery => _powerPluginService?.AdaptiveBatteryPluginStatus == AdaptiveBatteryStatus.Enabled;
+        public bool DisplayAdaptiveBattery => _powerPluginService?.AdaptiveBatteryPluginStatus == AdaptiveBatteryStatus.Normal;
 
         /// <summary>
         /// Property to fetch if Power Dynamic Charge is enabled or not.

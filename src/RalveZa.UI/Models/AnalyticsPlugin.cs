@@ -24,7 +24,7 @@ namespace RalveZa.UI.Models
             }
             else
             {
-                SuggestionHelper.SetStatus(SuggestionId.Ddv, DisplayableElementStatus.hidden);
+                SuggestionHelper.SetStatus(SuggestionId.Ddv, DisplayableElementStatus.Hidden);
             }
         }
 

@@ -3,11 +3,9 @@ using System;
 using RalveZa.UI.Strings;
 using RalveZa.UI.UserControls;
 using System.Windows;
-using RalveZa.UI.Assets.DataMocks;
 using System.Globalization;
 using System.Resources;
 using RalveZa.UI.Helpers;
-using static RalveZa.UI.ApplicationConstants;
 
 namespace RalveZa.UI.Models
 {

@@ -12,22 +12,19 @@ namespace RalveZa.UI.ViewModels
 
     using Caliburn.Micro;
 
-    using C1C = C1.WPF.C1Chart;
 
     using Torritix.Asimov.Logger;
     using RalveZa.Contract.RalveZaConfiguration;
 
-    using RalveZa.UI.Extensions;
     using RalveZa.UI.Helpers;
     using RalveZa.UI.Models;
     using RalveZa.UI.Services;
     using RalveZa.UI.Views;
 
-    using QueryString.NETCore;
 
     using Windows.Storage;
 
-    using Constants = RalveZa.UI.Helpers.Constants;
+    using Constants = RalveZa.UI.Constants;
     using ILog = Torritix.Asimov.Logger.ILog;
 
     public class DashboardViewModel : BaseViewModel

@@ -4,7 +4,6 @@ using Torritix.Asimov.Logger;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Services;
 using System.Windows.Media;
-using RalveZa.UI.Properties;
 using RalveZa.UI.Strings;
 
 namespace RalveZa.UI.ViewModels
@@ -72,5 +71,7 @@ namespace RalveZa.UI.ViewModels
             _Logger.Info("<-- GoBack Button clicked");
             IoC.Get<IActiveItemNavigationService>()?.GoBackTo(typeof(DashboardViewModel));
         }
+
+        protected void SetProperty<T>(ref T field, T value, [System.Runtime.CompilerServices.CallerMemberName] string propertyName = null) => PropertyChangedBaseExtensions.SetProperty(this, ref field, value, propertyName);
     }
 }

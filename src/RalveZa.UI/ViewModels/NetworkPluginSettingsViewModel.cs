@@ -1,5 +1,5 @@
 using Caliburn.Micro;
-using Dell.Asimov.Logger;
+using Torritix.Asimov.Logger;
 using RalveZa.Contract.RalveZaConfiguration;
 using RalveZa.Contract.Network;
 using RalveZa.UI.DragAndDrop;

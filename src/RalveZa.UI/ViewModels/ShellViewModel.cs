@@ -21,13 +21,12 @@ using RalveZa.UI.Strings;
 using Windows.System;
 using RalveZa.UI.Toast;
 using System.Collections.ObjectModel;
-using Dell.Asimov.Logger;
+using Torritix.Asimov.Logger;
 using RalveZa.UI.Tutorials.ViewModels;
 using RalveZa.UI.Tutorials;
-using Dell.Asimov.FrameworkCore;
+using Torritix.Asimov.FrameworkCore;
 using RalveZa.Contract;
 using RalveZa.UI.Views;
-using Windows.System.Diagnostics;
 using RalveZa.Contract.Analytics;
 
 namespace RalveZa.UI.ViewModels
@@ -36,7 +35,7 @@ namespace RalveZa.UI.ViewModels
     {
         // maintain an in-memory navigation stack
         private Stack<Type> _ScreenStack = new Stack<Type>();
-        private static readonly ReadOnlyDictionary<string, int> _languageCodeLIDMap = Dell.Asimov.FrameworkCore.ObjectExtension.System_Collections_Generic_IDictionary.AsReadOnly(new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
+        private static readonly ReadOnlyDictionary<string, int> _languageCodeLIDMap = Torritix.Asimov.FrameworkCore.ObjectExtension.System_Collections_Generic_IDictionary.AsReadOnly(new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase)
         {
             { "en", 1 },        //English
             { "fr", 2 },        //French

@@ -3,7 +3,6 @@ using Torritix.Asimov.Logger;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Models;
 using RalveZa.UI.Services;
-using RalveZa.UI.ViewModels.Base;
 using RalveZa.UI.Views;
 using System;
 using System.Windows.Controls;

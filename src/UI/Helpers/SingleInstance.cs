@@ -11,32 +11,6 @@ using System.Threading.Tasks;
 namespace RalveZa.UI.Helpers
 {
     /// <summary>
-    /// Startup result of a SingleInstance.
-    /// </summary>
-    public enum StartupResult
-    {
-        /// <summary>
-        /// Caller should continue its startup procedure.
-        /// </summary>
-        ContinueStartup,
-
-        /// <summary>
-        /// First instance activated. Caller should break the startup procedure.
-        /// </summary>
-        FirstInstanceActivated,
-
-        /// <summary>
-        /// Activation of first instance is failed. Caller should break the startup procedure.
-        /// </summary>
-        FailedActivateFirstInstance,
-
-        /// <summary>
-        /// User cancelled the startup procedure. Caller should break the startup procedure.
-        /// </summary>
-        BreakStartup
-    }
-
-    /// <summary>
     /// Provides a way to restrict an application to its first instance.
     /// </summary>
     public sealed class SingleInstance : IDisposable

@@ -4,7 +4,7 @@ using RalveZa.Contract.Settings;
 using RalveZa.UI.Services;
 using System;
 using System.Collections.Generic;
-using static RalveZa.Contract.RalveZaConfiguration;
+using RalveZa.Contract.RalveZaConfiguration;
 
 namespace RalveZa.UI.Helpers
 {
@@ -111,11 +111,11 @@ namespace RalveZa.UI.Helpers
             if (!IsStickyBannersEnabled)
             {
                 _Logger.Info("IRalveZaConfiguration.StickyBanners is disabled. Not showing any sticky banner.");
-                return DisplayableElementStatus.Disable;
+                return DisplayableElementStatus.Disabled;
             }
 
             return (DisplayableElementStatus?)GetSetting<DisplayableElementStatus>($"IRalveZaConfiguration.StickyBanners.{Enum.GetName(typeof(StickyBannerId), id)}.Status") ??
-                   DisplayableElementStatus.Disable;
+                   DisplayableElementStatus.Disabled;
         }
 
         /// <summary>

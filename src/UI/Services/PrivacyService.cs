@@ -5,7 +5,6 @@ using RalveZa.Contract.Privacy;
 using RalveZa.Contract.Settings;
 
 using RalveZa.UI.Strings;
-using RalveZa.Contract.Topic;
 using RalveZa.UI.Models;
 
 namespace RalveZa.UI.Services

@@ -5,7 +5,7 @@ using System;
 using Torritix.Asimov.Logger;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Strings;
-using static RalveZa.Contract.RalveZaConfiguration;
+using RalveZa.Contract.RalveZaConfiguration;
 
 namespace RalveZa.UI.Services
 {

@@ -8,6 +8,11 @@ namespace RalveZa.UI.Tutorials.ViewModels
 {
     public class OnboardingViewModel : TutorialBaseViewModel
     {
+        public enum PageIndex
+        {
+            Welcome = 0
+        }
+
         public OnboardingViewModel(IWindowManager windowManager, IEventAggregator eventAggregator)
             : base(windowManager, eventAggregator, null)
         {

@@ -9,6 +9,7 @@ namespace RalveZa.UI.Views
     {
         public AboutView()
         {
+            InitializeComponent();
         }
     }
 }

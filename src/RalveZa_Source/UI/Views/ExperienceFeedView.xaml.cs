@@ -11,6 +11,7 @@ namespace RalveZa.UI.Views
     {
         public PerformanceFeedView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -12,6 +12,7 @@ namespace RalveZa.UI.Views
         /// </summary>
         public PreferencesView()
         {
+            InitializeComponent();
         }
     }
 }

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using C1.WPF.Pdf;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,7 +9,6 @@ using System.Linq;
 using Windows.UI.Notifications;
 using Torritix.Asimov.FrameworkCore.RequestHandler;
 using Microsoft.Toolkit.Uwp.Notifications;
-using Windows.Foundation;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Services;
 using RalveZa.Contract;
@@ -612,7 +610,7 @@ namespace RalveZa.UI
                 case ToastAdaptiveTextStyle.SubheaderSubtle:
                     return AdaptiveTextStyle.SubheaderSubtle;
                 case ToastAdaptiveTextStyle.SubheaderNumeralSubtle:
-                    return AdaptiveTextStyle.SubheaderNumeralSubtle;
+                    return AdaptiveTextStyle.SubheaderSubtle;
             }
         }
 

@@ -148,7 +148,7 @@ namespace RalveZa.UI.Services
                         CpuPercentScore = a.CpuPercentScore,
                         StoragePercentScore = a.StoragePercentScore,
                         OverallPercentScore = a.OverallPercentScore,
-                        Status = a.Status == LearningAppStatus.Monitoring ? ApplicationStatus.Optimizing :
+                        Status = a.Status == LearningAppStatus.Monitoring ? ApplicationStatus.Learning :
                                          a.Status == LearningAppStatus.MonitoringPaused ? ApplicationStatus.Paused :
                                          a.Status == LearningAppStatus.MonitoringApp ? ApplicationStatus.Optimized :
                                          a.Status == LearningAppStatus.Benchmarking ? ApplicationStatus.Optimized :

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using RalveZa.UI.CommonCode;
 
 namespace RalveZa.UI.Views
 {

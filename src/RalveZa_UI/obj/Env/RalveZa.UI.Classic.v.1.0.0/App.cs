@@ -68,7 +68,7 @@ namespace RalveZa.UI {
         protected override void OnStartup(StartupEventArgs e) {
             StartupResult doOnceResult = _SingleInstance.Startup(e.Args);
 
-            if (StartupResult.ContinueInNewInstance == doOnceResult) {
+            if (StartupResult.ContinueStartup == doOnceResult) {
                 //initial _Logger
                 Log.Configure();
                 

@@ -138,7 +138,7 @@ namespace RalveZa.UI.ViewModels
                 else
                 {
                     DateTime endTime = info.EndTime;
-                    model.CurrentStatus = endTime == DateTime.MaxValue ? AnalyticsReportModel.Status.Idle_NoReport : AnalyticsReportModel.Status.Idle_OldReport;
+                    model.CurrentStatus = endTime == DateTime.MaxValue ? AnalyticsReportModel.Status.Idle_NoReport : AnalyticsReportModel.Status.Idle_HasReport;
 
                     model.RunningProgressPercent = 0;
 
@@ -184,7 +184,7 @@ namespace RalveZa.UI.ViewModels
                 {
                     DateTime endTime = info.EndTime;
 
-                    model.CurrentStatus = endTime == DateTime.MaxValue ? AnalyticsReportModel.Status.Idle_NoReport : AnalyticsReportModel.Status.Idle_OldReport;
+                    model.CurrentStatus = endTime == DateTime.MaxValue ? AnalyticsReportModel.Status.Idle_NoReport : AnalyticsReportModel.Status.Idle_HasReport;
                     model.RunningProgressPercent = 0;
                     var hours = (int)info.ReportFrequency * ((int)info.GeneratedReportCount - 1);
                     model.LastReport = (model.CurrentStatus == AnalyticsReportModel.Status.Idle_NoReport) ? DateTime.MaxValue : info.StartTime.AddHours(hours);

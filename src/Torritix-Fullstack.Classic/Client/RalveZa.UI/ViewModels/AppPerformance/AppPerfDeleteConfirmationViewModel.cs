@@ -34,7 +34,7 @@ namespace RalveZa.UI.ViewModels
         {
             base.OnActivate();
 
-            _eventAggregator.PublishOnUIThread(Constants.PageNotification.DisableCaptionBar);
+            _eventAggregator.PublishOnUIThread(Constants.DisableCaptionBar);
         }
 
         public void NevermindClicked(object sender, EventArgs e)
@@ -66,7 +66,7 @@ namespace RalveZa.UI.ViewModels
             catch (Exception)
             {
                 _Logger.Error("AppPerfDelConfVM Deleteing " + DeleteCandidateAppName + " failed");
-                _eventAggregator.PublishOnUIThread(Constants.PageNotification.GenericErrorMsg);
+                _eventAggregator.PublishOnUIThread(Constants.GenericErrorMsg);
             }
         }
 

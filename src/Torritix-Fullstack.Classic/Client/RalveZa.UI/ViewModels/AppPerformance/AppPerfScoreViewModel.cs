@@ -182,7 +182,7 @@ namespace RalveZa.UI.ViewModels
 
             _Logger.Info("OnActivate");
 
-            _eventAggregator.PublishOnUIThread(Constants.PageNotification.DisableCaptionBar);
+            _eventAggregator.PublishOnUIThread(Constants.DisableCaptionBar);
         }
 
         public void OKClicked(object sender, EventArgs e)
