@@ -9,6 +9,7 @@ namespace IWshRuntimeLibrary
     [TypeIdentifier]
     [ComImport]
     [Guid("F935DC21-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShell
     {
         /// <summary>Shortcut object</summary>
@@ -26,6 +27,7 @@ namespace IWshRuntimeLibrary
     [TypeIdentifier]
     [DefaultMember("FullName")]
     [Guid("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface IWshShortcut
     {
         /// <summary>Gets a fully qualified (that is, complete with drive letter, colon, and folder names) name for the source of the shortcut file. <see href="https://technet.microsoft.com/library/cce80ab9-0a46-458d-8764-740dbc772c29(v=vs.85).aspx">Read more on technet...</see></summary>

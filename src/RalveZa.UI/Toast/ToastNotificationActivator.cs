@@ -110,9 +110,16 @@ namespace RalveZa.UI.Toast
 
         private static void LaunchDeepLink(string deepLinkId)
         {
-            if (!string.IsNullOrEmpty(deepLinkId) && new DeepLinkManager().LaunchIfExisted(deepLinkId))
+            try
             {
-                _Logger.Info($"Deep link {deepLinkId} launched");
+                if (!string.IsNullOrEmpty(deepLinkId) && new DeepLinkManager().LaunchIfExisted(deepLinkId))
+                {
+                    _Logger.Info($"Deep link {deepLinkId} launched");
+                }
+            }
+            catch (Exception e)
+            {
+                _Logger.Error($"Failed to launch deep link {deepLinkId}", e);
             }
         }
 
