@@ -34,7 +34,7 @@ namespace Caliburn.Micro
     {
         private static readonly object DefaultContext = new object();
         private readonly Dictionary<object, object> _views = new Dictionary<object, object>();
-        private readonly List<FrameworkElement> _viewsAwaitingReady = new List<FrameworkElement>();
+        private readonly List<object> _viewsAwaitingReady = new List<object>();
         private bool _isInitialized;
         private bool _isActive;
         private string _displayName;
@@ -92,7 +92,7 @@ namespace Caliburn.Micro
             _viewsAwaitingReady.Clear();
             foreach (var view in waiting)
             {
-                CallViewReadyAfterLayout(view);
+                CallViewReadyAfterLayout((FrameworkElement)view);
             }
         }
 
