@@ -81,8 +81,26 @@ namespace Caliburn.Micro.Xaml
                 var argsType = eventInfo.EventHandlerType.GetMethod("Invoke").GetParameters().Last().ParameterType;
                 var handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, trigger,
                     typeof(Trigger).GetMethod(nameof(Trigger.Fire)).MakeGenericMethod(argsType));
-                eventInfo.AddEventHandler(element, handler);
-                detach += () => eventInfo.RemoveEventHandler(element, handler);
+                // Like an interaction trigger, listen only once the element has loaded (its Loaded event at once).
+                var frameworkElement = element as FrameworkElement;
+                RoutedEventHandler whenLoaded = (sender, args) => eventInfo.AddEventHandler(element, handler);
+                if (frameworkElement == null || frameworkElement.IsLoaded || eventName == "Loaded")
+                {
+                    eventInfo.AddEventHandler(element, handler);
+                }
+                else
+                {
+                    whenLoaded += (sender, args) => frameworkElement.Loaded -= whenLoaded;
+                    frameworkElement.Loaded += whenLoaded;
+                }
+                detach += () =>
+                {
+                    if (frameworkElement != null)
+                    {
+                        frameworkElement.Loaded -= whenLoaded;
+                    }
+                    eventInfo.RemoveEventHandler(element, handler);
+                };
             }
 
             element.SetValue(DetachProperty, detach);

@@ -255,4 +255,29 @@ namespace Caliburn.Micro.Xaml
             throw new NotSupportedException($"View.Model needs a ContentControl or ContentPresenter, not {host.GetType().Name}.");
         }
     }
+
+    /// <summary>
+    /// <c>cal:Bind.ModelWithoutContext="{Binding}"</c> on the root of a DataTemplate: tells the view model it shows
+    /// about that element as its view (so its view hooks run), leaving the element's DataContext alone.
+    /// </summary>
+    public static class Bind
+    {
+        public static readonly DependencyProperty ModelWithoutContextProperty = DependencyProperty.RegisterAttached(
+            "ModelWithoutContext", typeof(object), typeof(Bind), new PropertyMetadata(null, OnModelWithoutContextChanged));
+
+        public static object GetModelWithoutContext(DependencyObject element)
+        {
+            return element.GetValue(ModelWithoutContextProperty);
+        }
+
+        public static void SetModelWithoutContext(DependencyObject element, object value)
+        {
+            element.SetValue(ModelWithoutContextProperty, value);
+        }
+
+        private static void OnModelWithoutContextChanged(DependencyObject element, DependencyPropertyChangedEventArgs e)
+        {
+            (e.NewValue as IViewAware)?.AttachView(element);
+        }
+    }
 }

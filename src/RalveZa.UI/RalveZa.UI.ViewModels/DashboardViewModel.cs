@@ -444,6 +444,7 @@ namespace RalveZa.UI.ViewModels
 
        private void UpdateSnoozeMenuLocation(Button snoozeBtn)
         {
+            _snoozeLocation = snoozeBtn.TranslatePoint(new Point(0, 0), _view);
         }
         
         /// <summary>

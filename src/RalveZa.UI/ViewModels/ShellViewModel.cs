@@ -1331,7 +1331,7 @@ namespace RalveZa.UI.ViewModels
                 // for the dashboard, use the navigation service
                 if (ActiveItem is DashboardViewModel)
                 {
-                    IoC.Get<IActiveItemNavigationService>()?.NavigateTo(typeof(DashboardViewModel), false);
+                    ReloadViewModelIfItIsCurrentActive(typeof(DashboardViewModel));
                 }
                 // For everything else, just refresh...
                 else

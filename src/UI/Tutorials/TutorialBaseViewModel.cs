@@ -407,6 +407,8 @@ namespace RalveZa.UI.Tutorials
             NotifyOfPropertyChange(() => this.GreetingTextVisibility);
             NotifyOfPropertyChange(() => this.BackButtonVisibility);
             NotifyOfPropertyChange(() => this.Progress);
+            NotifyOfPropertyChange(() => this.ShowCloseButton);
+            NotifyOfPropertyChange(() => this.ShowMinimizeButton);
         }
 
         /// <summary>

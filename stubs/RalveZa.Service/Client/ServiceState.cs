@@ -250,7 +250,36 @@ namespace RalveZa.Client
             }
 
             state.Toasts = root.Elements("Toasts").Elements("Toast").Select(ReadToast).ToList();
+            WritePerformanceFeed(root.Element("PerformanceFeed"));
             return state;
+        }
+
+        /// <summary>
+        /// Writes the seed's feed entries, one JSON object per line, as the service's performance feed log
+        /// (%ProgramData%\Torritix\RalveZa\PerformanceFeed.log) when there is no log yet.
+        /// </summary>
+        private static void WritePerformanceFeed(XElement feed)
+        {
+            var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
+            if (feed == null || File.Exists(path))
+            {
+                return;
+            }
+
+            string Json(string text) => "\"" + string.Concat(text.Select(c => c == '"' || c == '\\' ? "\\" + c : c < ' ' ? $"\\u{(int)c:x4}" : c.ToString())) + "\"";
+            string Map(XElement entry, string name) => "{" + string.Join(",", entry.Elements(name).Select(e => Json((string)e.Attribute("Key")) + ":" + Json((string)e.Attribute("Value")))) + "}";
+            var lines = feed.Elements("Entry").Select(entry => "{" + string.Join(",", entry.Attributes().Select(a => Json(a.Name.LocalName) + ":" + Json(a.Value))
+                .Concat(new[] { "Data", "DataType", "DataFormatter" }.Select(name => Json(name) + ":" + Map(entry, name)))) + "}").ToList();
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllLines(path, lines);
+                Trace.TraceInformation($"RalveZa service: wrote {lines.Count} performance feed entries to {path}");
+            }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                Trace.TraceWarning($"RalveZa service: cannot write the performance feed {path}: {e.Message}");
+            }
         }
 
         private static Type ResolveType(string name)
