@@ -211,7 +211,7 @@ namespace Caliburn.Micro.Xaml
     using System.Windows.Controls;
 
     /// <summary>
-    /// <c>cal:View.Model</c>: a content host shows the located view of the view model it is given, bound to it,
+    /// <c>cal:View.Model</c>: a ContentControl shows the located view of the view model it is given, bound to it,
     /// and again whenever the model changes.
     /// </summary>
     public static class View
@@ -238,21 +238,7 @@ namespace Caliburn.Micro.Xaml
                 ViewModelBinder.Bind(e.NewValue, view, null);
             }
 
-            var contentControl = host as ContentControl;
-            if (contentControl != null)
-            {
-                contentControl.Content = view;
-                return;
-            }
-
-            var presenter = host as ContentPresenter;
-            if (presenter != null)
-            {
-                presenter.Content = view;
-                return;
-            }
-
-            throw new NotSupportedException($"View.Model needs a ContentControl or ContentPresenter, not {host.GetType().Name}.");
+            ((ContentControl)host).Content = view;
         }
     }
 
