@@ -1,9 +1,11 @@
 using Caliburn.Micro;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Strings;
+using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Text;
 using System.Windows;
+using Windows.UI.Notifications;
 
 namespace RalveZa.UI.Models
 {

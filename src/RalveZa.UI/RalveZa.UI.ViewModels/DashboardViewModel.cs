@@ -12,6 +12,7 @@ namespace RalveZa.UI.ViewModels
 
     using Caliburn.Micro;
 
+    using C1C = C1.WPF.C1Chart;
 
     using Torritix.Asimov.Logger;
     using RalveZa.Contract.RalveZaConfiguration;
@@ -20,7 +21,6 @@ namespace RalveZa.UI.ViewModels
     using RalveZa.UI.Models;
     using RalveZa.UI.Services;
     using RalveZa.UI.Views;
-
 
     using Windows.Storage;
 

@@ -1328,7 +1328,6 @@ namespace RalveZa.UI.ViewModels
             }
             if (ActiveItem is T)
             {
-                // for the dashboard, use the navigation service
                 if (ActiveItem is DashboardViewModel)
                 {
                     ReloadViewModelIfItIsCurrentActive(typeof(DashboardViewModel));

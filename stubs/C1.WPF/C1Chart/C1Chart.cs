@@ -1,6 +1,8 @@
 // Stand-in for ComponentOne's C1.WPF.C1Chart chart (not available), written from RalveZa.UI's callers
 // (AnalyticsWorkloadReportViewModel and its view). Plain WPF elements that hold the chart's data, axes and panels
-// and raise the events the code subscribes to; the series themselves are not drawn (a chart renderer is not rebuilt).
+// and raise the events the code subscribes to; an XYDataSeries draws its points as a line with the area under it
+// filled with its Background (no other chart types, styles or plot elements).
+using System;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -92,9 +94,17 @@ namespace C1.WPF.C1Chart
         /// </summary>
         public Point PointFromData(Point dataPoint)
         {
+            return PointFromData(dataPoint, RenderSize);
+        }
+
+        /// <summary>
+        /// Converts a point in data coordinates to a point in a plot area of the given size.
+        /// </summary>
+        internal Point PointFromData(Point dataPoint, Size size)
+        {
             return new Point(
-                dataPoint.X / AxisX.Max * ActualWidth,
-                ActualHeight - dataPoint.Y / AxisY.Max * ActualHeight);
+                dataPoint.X / AxisX.Max * size.Width,
+                size.Height - dataPoint.Y / AxisY.Max * size.Height);
         }
 
         internal Point DataFromPoint(Point point)
@@ -109,6 +119,14 @@ namespace C1.WPF.C1Chart
             foreach (var panel in Children.OfType<ChartPanel>())
             {
                 panel.InvalidateArrange();
+            }
+            var chart = Parent as C1Chart;
+            if (chart?.Data != null)
+            {
+                foreach (var series in chart.Data.Children)
+                {
+                    series.InvalidateVisual();
+                }
             }
         }
     }
@@ -240,22 +258,26 @@ namespace C1.WPF.C1Chart
     }
 
     /// <summary>
-    /// A series of a chart; its children are the <see cref="PlotElement"/>s drawn for it (none in this stand-in).
+    /// A series of a chart; its children are the <see cref="PlotElement"/>s drawn for it (none in this stand-in: an
+    /// <see cref="XYDataSeries"/> draws itself).
     /// </summary>
     public class DataSeries : Panel
     {
     }
 
     /// <summary>
-    /// A series of X/Y values.
+    /// A series of X/Y values, drawn through the chart's axes as a line with the area under it (down to Y = 0)
+    /// filled with the series' Background.
     /// </summary>
     public class XYDataSeries : DataSeries
     {
         public static readonly DependencyProperty XValuesSourceProperty = DependencyProperty.Register(
-            "XValuesSource", typeof(IEnumerable), typeof(XYDataSeries));
+            "XValuesSource", typeof(IEnumerable), typeof(XYDataSeries),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty ValuesSourceProperty = DependencyProperty.Register(
-            "ValuesSource", typeof(IEnumerable), typeof(XYDataSeries));
+            "ValuesSource", typeof(IEnumerable), typeof(XYDataSeries),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty LabelProperty = DependencyProperty.Register(
             "Label", typeof(string), typeof(XYDataSeries));
@@ -276,6 +298,38 @@ namespace C1.WPF.C1Chart
         {
             get { return (string)GetValue(LabelProperty); }
             set { SetValue(LabelProperty, value); }
+        }
+
+        /// <summary>
+        /// Draws the line and the area under it instead of the panel's background block.
+        /// </summary>
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            var view = ((VisualTreeHelper.GetParent(this) as ChartData)?.Parent as C1Chart)?.View;
+            if (view == null || XValuesSource == null || ValuesSource == null)
+            {
+                return;
+            }
+            Point[] points = XValuesSource.Cast<object>()
+                .Zip(ValuesSource.Cast<object>(), (x, y) => new Point(Convert.ToDouble(x), Convert.ToDouble(y)))
+                .Select(point => view.PointFromData(point, RenderSize))
+                .ToArray();
+            if (points.Length < 2)
+            {
+                return;
+            }
+
+            double baseline = view.PointFromData(new Point(), RenderSize).Y;
+            var geometry = new StreamGeometry();
+            using (StreamGeometryContext context = geometry.Open())
+            {
+                context.BeginFigure(new Point(points[0].X, baseline), true, false);
+                context.LineTo(points[0], false, false);
+                context.PolyLineTo(points.Skip(1).ToList(), true, false);
+                context.LineTo(new Point(points[points.Length - 1].X, baseline), false, false);
+            }
+            geometry.Freeze();
+            drawingContext.DrawGeometry(Background, new Pen(Background, 1.0), geometry);
         }
     }
 

@@ -1,4 +1,5 @@
 using Caliburn.Micro;
+using C1.WPF.Pdf;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

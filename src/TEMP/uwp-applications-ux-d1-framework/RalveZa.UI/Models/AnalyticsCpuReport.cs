@@ -5,6 +5,7 @@ using RalveZa.UI.Helpers;
 using RalveZa.UI.Services;
 using RalveZa.UI.Strings;
 using RalveZa.UI.UserControls;
+using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using RalveZa.UI.Helpers;
 using RalveZa.UI.Strings;
+using Microsoft.Toolkit.Uwp.Notifications;
 using System;
 using System.Collections.Generic;
 using System.Windows;
