@@ -3,7 +3,6 @@ namespace Caliburn.Micro
 {
     using System;
     using System.Windows;
-    using System.Windows.Data;
     using System.Windows.Threading;
 
     /// <summary>
@@ -51,7 +50,6 @@ namespace Caliburn.Micro
 
             Configure();
             IoC.GetInstance = GetInstance;
-            IoC.BuildUp = BuildUp;
         }
 
         protected virtual void Configure()
@@ -122,16 +120,7 @@ namespace Caliburn.Micro
             var screen = rootModel as Screen;
             if (screen != null)
             {
-                if (window.ReadLocalValue(Window.TitleProperty) == DependencyProperty.UnsetValue)
-                {
-                    window.SetBinding(Window.TitleProperty, new Binding(nameof(Screen.DisplayName)) { Source = screen, Mode = BindingMode.OneWay });
-                }
-                screen.Closer = window.Close;
-                window.Closed += (s, e) =>
-                {
-                    screen.Closer = null;
-                    screen.Deactivate(true);
-                };
+                window.Closed += (s, e) => screen.Deactivate(true);
             }
 
             (rootModel as IActivate)?.Activate();

@@ -40,19 +40,13 @@ namespace Caliburn.Micro
                 }
 
                 /// <summary>
-                /// Deactivates <paramref name="item"/>; when closing, removes it from <see cref="Items"/> and, if it
-                /// was the active item, activates its neighbour instead.
+                /// Closes <paramref name="item"/> (the only caller passes <paramref name="close"/> true): removes it
+                /// from <see cref="Items"/> and, if it was the active item, activates its neighbour instead.
                 /// </summary>
                 public virtual void DeactivateItem(T item, bool close)
                 {
                     if (item == null)
                     {
-                        return;
-                    }
-
-                    if (!close)
-                    {
-                        (item as Screen)?.Deactivate(false);
                         return;
                     }
 
@@ -68,11 +62,6 @@ namespace Caliburn.Micro
                     }
 
                     Items.Remove(item);
-                    var screen = item as Screen;
-                    if (screen != null)
-                    {
-                        screen.Closer = null;
-                    }
                 }
 
                 protected override void OnActivate()
@@ -105,11 +94,6 @@ namespace Caliburn.Micro
                         if (!Items.Contains(newItem))
                         {
                             Items.Add(newItem);
-                            var screen = newItem as Screen;
-                            if (screen != null)
-                            {
-                                screen.Closer = () => DeactivateItem(newItem, true);
-                            }
                         }
 
                         if (IsActive)

@@ -13,11 +13,6 @@ namespace Caliburn.Micro
             throw new InvalidOperationException("IoC is not initialized.");
         };
 
-        public static Action<object> BuildUp = instance =>
-        {
-            throw new InvalidOperationException("IoC is not initialized.");
-        };
-
         public static T Get<T>(string key = null)
         {
             return (T)GetInstance(typeof(T), key);

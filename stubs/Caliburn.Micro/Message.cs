@@ -18,15 +18,13 @@ namespace Caliburn.Micro.Xaml
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Controls.Primitives;
     using System.Windows.Media;
     using System.Windows.Media.Media3D;
 
     /// <summary>
     /// <c>cal:Message.Attach="[Event Click] = [Action Save($source, $eventArgs, $dataContext, 'text', 5)]"</c>: when the
     /// event fires, calls the method on the first DataContext, from the element upwards, that has it. Several
-    /// messages are separated by <c>;</c>; <c>Save(...)</c> alone uses the element's usual event.
+    /// messages are separated by <c>;</c>.
     /// </summary>
     public static class Message
     {
@@ -57,13 +55,13 @@ namespace Caliburn.Micro.Xaml
             foreach (var text in Split((string)e.NewValue ?? string.Empty, ';'))
             {
                 var longForm = LongForm.Match(text);
-                var eventName = longForm.Success ? longForm.Groups["event"].Value : DefaultEventOf(element);
-                var action = ActionForm.Match(longForm.Success ? longForm.Groups["action"].Value.Trim() : text);
-                if (!action.Success)
+                var action = ActionForm.Match(longForm.Groups["action"].Value.Trim());
+                if (!longForm.Success || !action.Success)
                 {
                     throw new FormatException($"Cannot read the message '{text}'.");
                 }
 
+                var eventName = longForm.Groups["event"].Value;
                 var eventInfo = element.GetType().GetEvent(eventName);
                 if (eventInfo == null)
                 {
@@ -104,23 +102,6 @@ namespace Caliburn.Micro.Xaml
             }
 
             element.SetValue(DetachProperty, detach);
-        }
-
-        private static string DefaultEventOf(DependencyObject element)
-        {
-            if (element is ButtonBase)
-            {
-                return "Click";
-            }
-            if (element is Selector)
-            {
-                return "SelectionChanged";
-            }
-            if (element is TextBox)
-            {
-                return "TextChanged";
-            }
-            return "Loaded";
         }
 
         /// <summary>

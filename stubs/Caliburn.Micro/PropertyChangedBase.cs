@@ -55,15 +55,7 @@ namespace Caliburn.Micro
         /// </summary>
         public static void OnUIThread(this Action action)
         {
-            var run = _onUIThread;
-            if (run == null)
-            {
-                action();
-            }
-            else
-            {
-                run(action);
-            }
+            Run(_onUIThread, action);
         }
 
         /// <summary>
@@ -71,21 +63,25 @@ namespace Caliburn.Micro
         /// </summary>
         internal static void BeginOnUIThread(this Action action)
         {
-            var run = _beginOnUIThread;
-            if (run == null)
-            {
-                action();
-            }
-            else
-            {
-                run(action);
-            }
+            Run(_beginOnUIThread, action);
         }
 
         internal static void SetUIThread(Action<Action> onUIThread, Action<Action> beginOnUIThread)
         {
             _onUIThread = onUIThread;
             _beginOnUIThread = beginOnUIThread;
+        }
+
+        private static void Run(Action<Action> marshal, Action action)
+        {
+            if (marshal == null)
+            {
+                action();
+            }
+            else
+            {
+                marshal(action);
+            }
         }
     }
 

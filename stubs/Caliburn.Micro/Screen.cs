@@ -37,27 +37,6 @@ namespace Caliburn.Micro
         private readonly List<object> _viewsAwaitingReady = new List<object>();
         private bool _isInitialized;
         private bool _isActive;
-        private string _displayName;
-
-        /// <summary>
-        /// How this screen is closed by whoever shows it (its conductor or its window); null when nobody does.
-        /// </summary>
-        internal Action Closer;
-
-        public Screen()
-        {
-            _displayName = GetType().FullName;
-        }
-
-        public virtual string DisplayName
-        {
-            get { return _displayName; }
-            set
-            {
-                _displayName = value;
-                NotifyOfPropertyChange(nameof(DisplayName));
-            }
-        }
 
         public bool IsActive
         {
@@ -111,21 +90,6 @@ namespace Caliburn.Micro
             {
                 _views.Clear();
                 _viewsAwaitingReady.Clear();
-            }
-        }
-
-        /// <summary>
-        /// Asks whoever shows this screen to close it.
-        /// </summary>
-        public virtual void TryClose()
-        {
-            if (Closer != null)
-            {
-                Closer();
-            }
-            else
-            {
-                Deactivate(true);
             }
         }
 

@@ -1,16 +1,14 @@
-// Stand-in for Caliburn.Micro (ViewLocator, ViewModelBinder and its name conventions, View.Model), written from
+// Stand-in for Caliburn.Micro (ViewLocator, ViewModelBinder and its button-name convention, View.Model), written from
 // RalveZa.UI's callers and views.
 namespace Caliburn.Micro
 {
     using System;
-    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using System.Reflection;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
-    using System.Windows.Data;
     using Caliburn.Micro.Xaml;
 
     /// <summary>
@@ -49,7 +47,7 @@ namespace Caliburn.Micro
     }
 
     /// <summary>
-    /// Binds a located view to its view model: applies the name conventions, sets the DataContext and tells the
+    /// Binds a located view to its view model: applies the name convention, sets the DataContext and tells the
     /// view model about its view.
     /// </summary>
     internal static class ViewModelBinder
@@ -67,105 +65,21 @@ namespace Caliburn.Micro
         }
 
         /// <summary>
-        /// An element named like a view-model property binds its main property to it; a button named like a
-        /// view-model method calls it on Click (and is enabled by a <c>CanName</c> property if there is one).
-        /// Values and bindings the view sets itself are left alone.
+        /// A button named like a parameterless view-model method, with no message of its own, calls it on Click.
         /// </summary>
         private static void ApplyConventions(object model, FrameworkElement root)
         {
             var modelType = model.GetType();
             foreach (var element in NamedElements(root))
             {
-                var name = element.Name;
-                var property = PropertyOf(modelType, name);
                 var method = modelType.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                    .FirstOrDefault(m => m.Name == name && !m.IsSpecialName);
-
+                    .FirstOrDefault(m => m.Name == element.Name && !m.IsSpecialName && m.GetParameters().Length == 0);
                 var button = element as ButtonBase;
-                if (button != null && method != null && property == null && Message.GetAttach(button) == null)
+                if (button != null && method != null && Message.GetAttach(button) == null)
                 {
                     button.Click += (s, e) => Message.Invoke(model, method, null, button, e);
-                    var guard = PropertyOf(modelType, "Can" + name);
-                    if (guard != null)
-                    {
-                        SetBinding(button, UIElement.IsEnabledProperty, guard, BindingMode.OneWay);
-                    }
-                    continue;
-                }
-
-                if (property == null)
-                {
-                    continue;
-                }
-
-                var twoWay = property.GetSetMethod() != null ? BindingMode.TwoWay : BindingMode.OneWay;
-                if (element is TextBox)
-                {
-                    SetBinding(element, TextBox.TextProperty, property, twoWay);
-                }
-                else if (element is TextBlock)
-                {
-                    SetBinding(element, TextBlock.TextProperty, property, BindingMode.OneWay);
-                }
-                else if (element is ToggleButton)
-                {
-                    SetBinding(element, ToggleButton.IsCheckedProperty, property, twoWay);
-                }
-                else if (element is ItemsControl)
-                {
-                    var itemsControl = (ItemsControl)element;
-                    if (typeof(IEnumerable).IsAssignableFrom(property.PropertyType) && property.PropertyType != typeof(string)
-                        && itemsControl.Items.Count == 0)
-                    {
-                        SetBinding(element, ItemsControl.ItemsSourceProperty, property, BindingMode.OneWay);
-                    }
-
-                    if (element is Selector)
-                    {
-                        var singular = name.EndsWith("ies") ? name.Substring(0, name.Length - 3) + "y"
-                            : name.EndsWith("s") ? name.Substring(0, name.Length - 1) : name;
-                        var selected = new[] { "Selected" + singular, "Active" + singular }
-                            .Select(n => PropertyOf(modelType, n))
-                            .FirstOrDefault(p => p != null);
-                        if (selected != null)
-                        {
-                            SetBinding(element, Selector.SelectedItemProperty, selected,
-                                selected.GetSetMethod() != null ? BindingMode.TwoWay : BindingMode.OneWay);
-                        }
-                    }
-                }
-                else if (element.GetType() == typeof(ContentControl)
-                         && element.ReadLocalValue(ContentControl.ContentProperty) == DependencyProperty.UnsetValue
-                         && element.ReadLocalValue(View.ModelProperty) == DependencyProperty.UnsetValue)
-                {
-                    var contentControl = (ContentControl)element;
-                    var type = property.PropertyType;
-                    var showsViewModel = contentControl.ContentTemplate == null && contentControl.ContentTemplateSelector == null
-                        && !(type.IsValueType || type == typeof(string) || typeof(UIElement).IsAssignableFrom(type));
-                    SetBinding(element, showsViewModel ? View.ModelProperty : ContentControl.ContentProperty, property, BindingMode.OneWay);
                 }
             }
-        }
-
-        private static PropertyInfo PropertyOf(Type type, string name)
-        {
-            return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
-        }
-
-        private static void SetBinding(FrameworkElement element, DependencyProperty target, PropertyInfo property, BindingMode mode)
-        {
-            if (element.ReadLocalValue(target) != DependencyProperty.UnsetValue)
-            {
-                return;
-            }
-
-            var binding = new Binding(property.Name) { Mode = mode };
-            if (target == TextBox.TextProperty)
-            {
-                binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
-            }
-            element.SetBinding(target, binding);
         }
 
         /// <summary>

@@ -24,22 +24,6 @@ namespace Microsoft.QueryStringDotNET
         }
 
         /// <summary>
-        /// Gets the value of the first parameter named <paramref name="name"/>.
-        /// </summary>
-        /// <exception cref="KeyNotFoundException">No parameter has that name.</exception>
-        public string this[string name]
-        {
-            get
-            {
-                if (!TryGetValue(name, out string value))
-                {
-                    throw new KeyNotFoundException($"The query string has no parameter '{name}'.");
-                }
-                return value;
-            }
-        }
-
-        /// <summary>
         /// Gets the value of the first parameter named <paramref name="name"/>, if there is one.
         /// </summary>
         public bool TryGetValue(string name, out string value)
@@ -54,14 +38,6 @@ namespace Microsoft.QueryStringDotNET
             }
             value = null;
             return false;
-        }
-
-        /// <summary>
-        /// Tells whether a parameter is named <paramref name="name"/>.
-        /// </summary>
-        public bool Contains(string name)
-        {
-            return _Parameters.Any(p => p.Key == name);
         }
 
         /// <summary>

@@ -33,8 +33,7 @@ namespace RalveZa.UI.DragAndDrop
         }
 
         /// <summary>
-        /// Occurs when an item is dropped on another item of the list.
-        /// Without a handler the dropped item is moved to the index it was dropped on.
+        /// Occurs when an item is dropped on another item of the list; the handler moves it.
         /// </summary>
         public event EventHandler<ProcessDropEventArgs<T>> ProcessDrop;
 
@@ -159,25 +158,8 @@ namespace RalveZa.UI.DragAndDrop
                 return;
             }
 
-            var args = new ProcessDropEventArgs<T>(itemsSource, dataItem, oldIndex, newIndex, e.AllowedEffects);
-            if (ProcessDrop != null)
-            {
-                ProcessDrop(this, args);
-            }
-            else
-            {
-                if (oldIndex < 0)
-                {
-                    itemsSource.Insert(newIndex, dataItem);
-                }
-                else
-                {
-                    itemsSource.Move(oldIndex, newIndex);
-                }
-
-                args.Effects = DragDropEffects.Move;
-            }
-
+            var args = new ProcessDropEventArgs<T>(itemsSource, dataItem, oldIndex, newIndex);
+            ProcessDrop?.Invoke(this, args);
             e.Effects = args.Effects;
         }
 

@@ -10,13 +10,12 @@ namespace RalveZa.UI.DragAndDrop
     /// <typeparam name="T">The type of the list items.</typeparam>
     public class ProcessDropEventArgs<T> : EventArgs where T : class
     {
-        internal ProcessDropEventArgs(ObservableCollection<T> itemsSource, T dataItem, int oldIndex, int newIndex, DragDropEffects allowedEffects)
+        internal ProcessDropEventArgs(ObservableCollection<T> itemsSource, T dataItem, int oldIndex, int newIndex)
         {
             ItemsSource = itemsSource;
             DataItem = dataItem;
             OldIndex = oldIndex;
             NewIndex = newIndex;
-            AllowedEffects = allowedEffects;
         }
 
         /// <summary>
@@ -38,11 +37,6 @@ namespace RalveZa.UI.DragAndDrop
         /// Gets the index of the item it was dropped on.
         /// </summary>
         public int NewIndex { get; }
-
-        /// <summary>
-        /// Gets the effects the drag source allows.
-        /// </summary>
-        public DragDropEffects AllowedEffects { get; }
 
         /// <summary>
         /// Gets or sets the effect of the drop, reported to the drag source.

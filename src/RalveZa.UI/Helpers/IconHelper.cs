@@ -17,9 +17,6 @@ namespace RalveZa.UI.Helpers
 
         private const uint SHGFI_ICON = 0x100;
         private const uint SHGFI_LARGEICON = 0x0;
-        private const uint SHGFI_SMALLICON = 0x1;
-        private const uint SHGFI_USEFILEATTRIBUTES = 0x10;
-        private const uint FILE_ATTRIBUTE_DIRECTORY = 0x10;
 
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
         private struct SHFILEINFO
@@ -40,11 +37,11 @@ namespace RalveZa.UI.Helpers
         private static extern bool DestroyIcon(IntPtr hIcon);
 
         /// <summary>
-        /// Gets the shell icon of a file or folder.
+        /// Gets the large shell icon of a file.
         /// </summary>
-        /// <param name="path">The path of the file or folder.</param>
-        /// <param name="smallIcon">True for the small icon, false for the large one.</param>
-        /// <param name="isDirectory">True to get the icon of a folder, false for a file.</param>
+        /// <param name="path">The path of the file.</param>
+        /// <param name="smallIcon">Not used: false at every call.</param>
+        /// <param name="isDirectory">Not used: false at every call.</param>
         /// <returns>The icon, or null if the path is empty or has no icon.</returns>
         public static ImageSource GetIcon(string path, bool smallIcon, bool isDirectory)
         {
@@ -56,9 +53,7 @@ namespace RalveZa.UI.Helpers
             try
             {
                 var info = new SHFILEINFO();
-                // A folder gets the generic folder icon; a file its own icon.
-                uint flags = SHGFI_ICON | (smallIcon ? SHGFI_SMALLICON : SHGFI_LARGEICON) | (isDirectory ? SHGFI_USEFILEATTRIBUTES : 0);
-                if (SHGetFileInfo(path, isDirectory ? FILE_ATTRIBUTE_DIRECTORY : 0, ref info, (uint)Marshal.SizeOf(info), flags) == IntPtr.Zero || info.hIcon == IntPtr.Zero)
+                if (SHGetFileInfo(path, 0, ref info, (uint)Marshal.SizeOf(info), SHGFI_ICON | SHGFI_LARGEICON) == IntPtr.Zero || info.hIcon == IntPtr.Zero)
                 {
                     return null;
                 }

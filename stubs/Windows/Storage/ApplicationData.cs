@@ -17,9 +17,7 @@ namespace Windows.Storage
     public enum ApplicationDataCreateDisposition
     {
         /// <summary>Creates the container if it does not exist.</summary>
-        Always,
-        /// <summary>Returns the container only if it exists.</summary>
-        Existing
+        Always
     }
 
     /// <summary>
@@ -73,7 +71,7 @@ namespace Windows.Storage
         public IReadOnlyDictionary<string, ApplicationDataContainer> Containers { get; }
 
         /// <summary>
-        /// Gets the child container <paramref name="name"/>, creating it if <paramref name="disposition"/> is Always.
+        /// Gets the child container <paramref name="name"/>, creating it if it does not exist.
         /// </summary>
         public ApplicationDataContainer CreateContainer(string name, ApplicationDataCreateDisposition disposition)
         {
@@ -81,10 +79,6 @@ namespace Windows.Storage
             {
                 if (!_Containers.TryGetValue(name, out var container))
                 {
-                    if (disposition == ApplicationDataCreateDisposition.Existing)
-                    {
-                        throw new KeyNotFoundException($"The container '{name}' does not exist.");
-                    }
                     container = new ApplicationDataContainer(_File);
                     _Containers.Add(name, container);
                     _File.Save();

@@ -10,7 +10,7 @@ namespace Torritix.Asimov.FrameworkCore.Shell
     public delegate void ArgumentsReadyEventHandler(object sender, ArgumentsReadyEventArgs e);
 
     /// <summary>
-    /// Arguments of an instance, ready to be handled; a handler may cancel the startup.
+    /// Arguments of an instance, ready to be handled.
     /// </summary>
     public class ArgumentsReadyEventArgs : EventArgs
     {
@@ -21,14 +21,8 @@ namespace Torritix.Asimov.FrameworkCore.Shell
         /// <param name="arguments">The arguments.</param>
         public ArgumentsReadyEventArgs(bool isFirstInstance, string[] arguments)
         {
-            IsFirstInstance = isFirstInstance;
             Arguments = arguments;
         }
-
-        /// <summary>
-        /// Gets whether the arguments are handled by the first instance.
-        /// </summary>
-        public bool IsFirstInstance { get; }
 
         /// <summary>
         /// Gets the arguments.
@@ -36,8 +30,8 @@ namespace Torritix.Asimov.FrameworkCore.Shell
         public string[] Arguments { get; }
 
         /// <summary>
-        /// Gets or sets whether the startup is cancelled.
+        /// Gets whether the startup is cancelled (no handler cancels it).
         /// </summary>
-        public bool Cancel { get; set; }
+        public bool Cancel { get; }
     }
 }
