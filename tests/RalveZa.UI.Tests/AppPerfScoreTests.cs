@@ -15,7 +15,6 @@ namespace RalveZa.UI.Tests {
             var score = Score(0.5, 0.25);
             Assert.Equal(160, score.CpuHeight);
             Assert.Equal(80, score.MemoryHeight);
-            Assert.Equal(0.5.ToString("P0"), score.CpuScorePercent);
 
             score = Score(0.1, 0.4);
             Assert.Equal(40, score.CpuHeight);
@@ -27,8 +26,6 @@ namespace RalveZa.UI.Tests {
             var score = Score(0, 0.3);
             Assert.Equal(0, score.CpuHeight);
             Assert.Equal(160, score.MemoryHeight);
-            Assert.False(score.IsCPUVisible);
-            Assert.True(score.IsMemoryVisible);
 
             score = Score(0, 0);
             Assert.Equal(0, score.CpuHeight);

@@ -14,7 +14,7 @@ namespace RalveZa.UI.Tests {
                 "{\"AggregateId\":\"learn-1\",\"Timestamp\":\"2026-12-01T09:00:00\",\"Status\":\"Info\",\"CategoryId\":\"PerfFeed_Feature_Title_Applications\",\"MessageId\":\"PerfFeed_AppPerformance_LearningInProgress\"}",
                 "not a feed line",
                 "{\"AggregateId\":\"learn-1\",\"Timestamp\":\"2026-12-02T10:00:00\",\"Status\":\"Info\",\"CategoryId\":\"PerfFeed_Feature_Title_Applications\",\"MessageId\":\"PerfFeed_AppPerformance_LearningComplete\"}",
-                "{\"Timestamp\":\"2026-12-02T08:00:00\",\"Status\":\"Warning\",\"CategoryId\":\"PerfFeed_Feature_Title_Power\",\"MessageId\":\"PerfFeed_Power_ChangeToAC\"}",
+                "{\"Timestamp\":\"2026-12-02T08:00:00\",\"Status\":\"Warning\",\"CategoryId\":\"PerfFeed_Feature_Title_Power\",\"MessageId\":\"PerfFeed_Power_ChangeToAC;PerfFeed_AppPerformance_Optimized\"}",
                 "{\"Timestamp\":\"2026-12-01T07:00:00\",\"Status\":\"Error\",\"CategoryId\":\"PerfFeed_Feature_Title_Audio\",\"MessageId\":\"PerfFeed_Audio_MissingAudioDriver\"}"
             });
             try {
@@ -22,7 +22,7 @@ namespace RalveZa.UI.Tests {
 
                 Assert.Equal(new[] { new DateTime(2026, 12, 2), new DateTime(2026, 12, 1) }, feeds.Keys.ToArray());
                 var latestDay = feeds[new DateTime(2026, 12, 2)];
-                Assert.Equal(new[] { "WAS Learning Phase Complete", "Connect your laptop to the AC charger for enhanced performance" },
+                Assert.Equal(new[] { "WAS Learning Phase Complete", "Connect your laptop to the AC charger for enhanced performance\nApplication Optimized" },
                     latestDay.Select(f => f.GetMessage).ToArray());
                 Assert.Equal(PerformanceFeedStatus.Warning, latestDay[1].Status);
                 Assert.Equal("Audio", feeds[new DateTime(2026, 12, 1)].Single().GetCategory);
@@ -47,13 +47,6 @@ namespace RalveZa.UI.Tests {
 
             Assert.Equal("Battery at " + 0.15.ToString("P0") + "\ncharge soon", feed.GetMessage);
             Assert.Equal("Power events", feed.GetCategory);
-        }
-
-        [Fact]
-        public void FeedMessage_JoinsTheTextsOfKnownIds() {
-            var feed = new PerformanceFeedModel { MessageId = "PerfFeed_Welcome_Title;PerfFeed_AppPerformance_Optimized" };
-
-            Assert.Equal("Welcome!\nApplication Optimized", feed.GetMessage);
         }
     }
 }

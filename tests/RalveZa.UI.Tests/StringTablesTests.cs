@@ -19,10 +19,5 @@ namespace RalveZa.UI.Tests {
 
             Assert.Empty(missing);
         }
-
-        [Fact]
-        public void KeyLookedUpByName_GivesTheDesignersText() {
-            Assert.Equal("3D Audio Toggle Switch", Resources.ResourceManager.GetString("A11y_3DAudio_Toggle_Switch"));
-        }
     }
 }

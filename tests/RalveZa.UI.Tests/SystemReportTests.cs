@@ -32,6 +32,9 @@ namespace RalveZa.UI.Tests {
             Assert.Equal(new[] { 0, 1 }, report.CpuReport.LogicalProcessores.Select(p => p.Index).ToArray());
             Assert.Equal(2000.5, report.CpuReport.AverageThreadCount);
             Assert.Equal(0.07, report.CpuReport.CpuConsumption.Values.Single(t => t.Item2 > 0).Item2, 6);
+            Assert.Equal(15.0, report.CpuReport.ProcessorQueueLength.Values.Single(t => t.Item2 > 1).Item2, 6);
+            var halfToThreeQuarters = report.CpuReport.CpuDynamicFrequencyScaling.Values.Single(t => Math.Abs(t.Item2 - 0.4) < 1e-9);
+            Assert.Equal(0.5.ToString("P0", CultureInfo.CurrentCulture) + "-" + 0.75.ToString("P0", CultureInfo.CurrentCulture), halfToThreeQuarters.Item1);
 
             Assert.Equal(16.0, report.MemoryReport.SystemRamGB);
             Assert.Equal(0.2, report.MemoryReport.MemAvailable["0-1"].Item2, 6);
@@ -39,29 +42,21 @@ namespace RalveZa.UI.Tests {
         }
 
         [Fact]
-        public void ProcessorQueueAndFrequencyBuckets_AreSummedAndLabelled() {
-            var cpu = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "SystemReport.xml")).CpuReport;
-
-            Assert.Equal(15.0, cpu.ProcessorQueueLength.Values.Single(t => t.Item2 > 1).Item2, 6);
-
-            var halfToThreeQuarters = cpu.CpuDynamicFrequencyScaling.Values.Single(t => Math.Abs(t.Item2 - 0.4) < 1e-9);
-            Assert.Equal(0.5.ToString("P0", CultureInfo.CurrentCulture) + "-" + 0.75.ToString("P0", CultureInfo.CurrentCulture), halfToThreeQuarters.Item1);
-        }
-
-        [Fact]
         public void DiskTimes_AreReadInvariantAndScaledToAHundredPercent() {
             var culture = CultureInfo.CurrentCulture;
+            var uiCulture = CultureInfo.CurrentUICulture;
             try {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
                 var disk = Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "SystemReport.xml")).StorageReport.DiskReports.Single();
 
-                // 30.5 + 20.5 + 69 = 120 % is brought back to 100 %
+                // 30.5 + 20.5 + 69 = 120 % is brought back to 100 % (read as de-DE, 305 + 205 + 69 would not keep the shares)
                 Assert.Equal(30.5 / 1.2, disk.ReadTime, 6);
                 Assert.Equal(20.5 / 1.2, disk.WriteTime, 6);
                 Assert.Equal(69.0 / 1.2, disk.IdleTime, 6);
                 Assert.Equal(1.0, disk.TotalTime, 6);
             } finally {
                 CultureInfo.CurrentCulture = culture;
+                CultureInfo.CurrentUICulture = uiCulture;
             }
         }
 

@@ -7,7 +7,7 @@ namespace RalveZa.UI.Tests {
     public class ToastLinkTests : IHandle<string> {
         private readonly List<string> _Messages = new List<string>();
 
-        public void Handle(string message) {
+        void IHandle<string>.Handle(string message) {
             _Messages.Add(message);
         }
 
