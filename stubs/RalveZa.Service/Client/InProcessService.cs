@@ -1,5 +1,6 @@
 // Stand-in for the RalveZa service: one in-process implementation of every contract RalveZa.UI opens, working on the
-// shared ServiceState. It keeps and changes state; where the real service measures or learns it returns what the seed holds.
+// shared ServiceState. It keeps, changes and saves state, runs the analyses on timers and announces their end with toasts;
+// where the real service measures or learns it returns what the seed holds.
 namespace RalveZa.Client
 {
     using System;
@@ -9,7 +10,8 @@ namespace RalveZa.Client
     using System.Linq;
     using System.ServiceModel;
     using System.Text.RegularExpressions;
-    using System.Threading;
+    using System.Xml;
+    using System.Xml.Linq;
     using RalveZa.Contract;
     using RalveZa.Contract.Analytics;
     using RalveZa.Contract.AppPerformance;
@@ -30,6 +32,9 @@ namespace RalveZa.Client
     {
         private const string SnoozeTimerSetting = "IProximitySensor.SnoozeTimer";
         private const string WalkAwayLockSetting = "IProximitySensor.WalkAwayLock";
+        private const string WorkloadTimer = "IAnalytics.WorkloadAnalysis";
+        private const string SystemAnalysisTimer = "IAnalytics.SystemAnalysis";
+        private const string NotifyLink = "ralveza.ui://toasthandler/notify/default";
 
         private readonly string _Contract;
 
@@ -41,6 +46,35 @@ namespace RalveZa.Client
         private static ServiceState State => ServiceState.Current;
 
         private static void Log(string text) => Trace.TraceInformation("RalveZa service: " + text);
+
+        /// <summary>
+        /// Arms again the timers of a loaded state: the kept ones at their due times, and the running analyses.
+        /// </summary>
+        internal static void ArmTimers(ServiceState state)
+        {
+            lock (state)
+            {
+                foreach (var timer in state.KeptTimers.ToList())
+                {
+                    if (timer.Key == SnoozeTimerSetting)
+                    {
+                        ArmSnooze(timer.Value);
+                    }
+                    else
+                    {
+                        ArmStatus(timer.Key, timer.Value);
+                    }
+                }
+                if (state.WorkloadRunning)
+                {
+                    state.Arm(WorkloadTimer, state.Workload.StartTime.AddHours(state.Workload.Duration), false, EndWorkloadAnalysis);
+                }
+                if (state.SystemAnalysisRunning)
+                {
+                    ArmNextSystemReport();
+                }
+            }
+        }
 
         #region IContract
 
@@ -85,6 +119,11 @@ namespace RalveZa.Client
                 {
                     return SettingsChangeResult.Fail(FailCode.Locked, new DisplayableValue<string>($"{name} is locked."));
                 }
+                if (setting.Name.StartsWith("IRalveZaConfiguration.Suggestions.") && Equals(setting.Value, DisplayableElementStatus.Dismissed))
+                {
+                    // A suggestion the user dismissed stays dismissed.
+                    return SettingsChangeResult.Success();
+                }
 
                 object newValue;
                 try
@@ -101,6 +140,7 @@ namespace RalveZa.Client
                 {
                     Snooze((int)newValue, changed);
                 }
+                State.Save();
                 result = SettingsChangeResult.Success();
             }
 
@@ -159,11 +199,7 @@ namespace RalveZa.Client
         /// </summary>
         private static void Snooze(int minutes, List<string> changed)
         {
-            if (State.Timers.TryGetValue(SnoozeTimerSetting, out var running))
-            {
-                running.Dispose();
-                State.Timers.Remove(SnoozeTimerSetting);
-            }
+            State.Disarm(SnoozeTimerSetting);
             if (!State.Settings.TryGetValue(WalkAwayLockSetting, out var walkAwayLock))
             {
                 return;
@@ -173,22 +209,28 @@ namespace RalveZa.Client
             {
                 State.WalkAwayLockBeforeSnooze = State.WalkAwayLockBeforeSnooze ?? (bool)walkAwayLock.Value;
                 Store(walkAwayLock, false, changed);
-                State.Timers[SnoozeTimerSetting] = new Timer(_ =>
-                {
-                    var expired = new List<string>();
-                    lock (State)
-                    {
-                        Store(State.Settings[SnoozeTimerSetting], 0, expired);
-                        Snooze(0, expired);
-                    }
-                    State.NotifySettingsChanged(expired);
-                }, null, TimeSpan.FromMinutes(minutes), Timeout.InfiniteTimeSpan);
+                ArmSnooze(DateTime.Now.AddMinutes(minutes));
             }
             else if (State.WalkAwayLockBeforeSnooze.HasValue)
             {
                 Store(walkAwayLock, State.WalkAwayLockBeforeSnooze.Value, changed);
                 State.WalkAwayLockBeforeSnooze = null;
             }
+        }
+
+        private static void ArmSnooze(DateTime due)
+        {
+            State.Arm(SnoozeTimerSetting, due, true, () =>
+            {
+                var expired = new List<string>();
+                lock (State)
+                {
+                    Store(State.Settings[SnoozeTimerSetting], 0, expired);
+                    Snooze(0, expired);
+                    State.Save();
+                }
+                State.NotifySettingsChanged(expired);
+            });
         }
 
         #endregion
@@ -253,6 +295,7 @@ namespace RalveZa.Client
             {
                 State.PreferredNetworks = preferredList?.ToList() ?? new List<string>();
                 Log("preferred networks: " + string.Join(", ", State.PreferredNetworks));
+                State.Save();
                 return true;
             }
         }
@@ -267,6 +310,7 @@ namespace RalveZa.Client
                 }
                 State.TrafficPriority = orderedList.ToList();
                 Log("traffic priority: " + string.Join(", ", State.TrafficPriority));
+                State.Save();
                 return true;
             }
         }
@@ -330,6 +374,7 @@ namespace RalveZa.Client
                 }
                 Log("update download and installation started");
                 State.UpdateAvailable = false;
+                State.Save();
                 return true;
             }
         }
@@ -399,29 +444,31 @@ namespace RalveZa.Client
             var statusName = $"IRalveZaConfiguration.{type}.{id}.Status";
             lock (State)
             {
-                if (State.Timers.TryGetValue(statusName, out var running))
+                if (State.Timers.ContainsKey(statusName) && !overwrite)
                 {
-                    if (!overwrite)
-                    {
-                        return;
-                    }
-                    running.Dispose();
+                    return;
                 }
                 Log($"timer for {statusName}: {durationSeconds} s");
-                State.Timers[statusName] = new Timer(_ =>
-                {
-                    var changed = new List<string>();
-                    lock (State)
-                    {
-                        State.Timers.Remove(statusName);
-                        if (State.Settings.TryGetValue(statusName, out var status))
-                        {
-                            Store(status, DisplayableElementStatus.ShouldShow, changed);
-                        }
-                    }
-                    State.NotifySettingsChanged(changed);
-                }, null, TimeSpan.FromSeconds(Math.Max(0, durationSeconds)), Timeout.InfiniteTimeSpan);
+                ArmStatus(statusName, DateTime.Now.AddSeconds(Math.Max(0, durationSeconds)));
+                State.Save();
             }
+        }
+
+        private static void ArmStatus(string statusName, DateTime due)
+        {
+            State.Arm(statusName, due, true, () =>
+            {
+                var changed = new List<string>();
+                lock (State)
+                {
+                    if (State.Settings.TryGetValue(statusName, out var status))
+                    {
+                        Store(status, DisplayableElementStatus.ShouldShow, changed);
+                    }
+                    State.Save();
+                }
+                State.NotifySettingsChanged(changed);
+            });
         }
 
         public void SetGUIOnboardingComplete(bool completed)
@@ -470,6 +517,8 @@ namespace RalveZa.Client
                     Status = LearningAppStatus.Monitoring
                 });
                 Log($"learning started: {profileName} ({processName}), priority {priority}");
+                State.OptimizationApplied = true;
+                State.Save();
                 return true;
             }
         }
@@ -493,6 +542,8 @@ namespace RalveZa.Client
                 };
                 State.Profiles.Add(profile);
                 Log($"profile imported: {profile.Name} from {filePath}");
+                State.OptimizationApplied = true;
+                State.Save();
                 return ServiceState.Copy(profile);
             }
         }
@@ -512,6 +563,7 @@ namespace RalveZa.Client
                 }
                 app.Status = to;
                 Log($"learning {profileName}: {to}");
+                State.Save();
                 return true;
             }
         }
@@ -531,6 +583,8 @@ namespace RalveZa.Client
                 }
                 profile.Enabled = enabled;
                 Log($"profile {profileName} enabled: {enabled}");
+                State.OptimizationApplied |= enabled;
+                State.Save();
                 return true;
             }
         }
@@ -541,6 +595,13 @@ namespace RalveZa.Client
             {
                 var removed = State.LearningApps.RemoveAll(a => a.Name == profileName) + State.Profiles.RemoveAll(p => p.Name == profileName);
                 Log($"profile and learning {profileName} deleted: {removed > 0}");
+
+                // The applications the page lists (learnings and imported profiles) keep their order, numbered 1..n.
+                var order = State.LearningApps.Select(a => (a.Name, a.Priority)).Concat(State.Profiles.Where(p => p.Imported).Select(p => (p.Name, p.Priority)))
+                    .OrderBy(app => app.Priority).Select(app => app.Name).Distinct().ToList();
+                State.LearningApps.ForEach(a => a.Priority = order.IndexOf(a.Name) + 1);
+                State.Profiles.Where(p => order.Contains(p.Name)).ToList().ForEach(p => p.Priority = order.IndexOf(p.Name) + 1);
+                State.Save();
                 return removed > 0;
             }
         }
@@ -563,19 +624,23 @@ namespace RalveZa.Client
                 var profiles = State.Profiles.Where(isProfile).ToList();
                 apps.ForEach(a => a.Priority = priority);
                 profiles.ForEach(p => p.Priority = priority);
+                State.Save();
                 return apps.Count + profiles.Count > 0;
             }
         }
 
         /// <summary>
-        /// Restores the system defaults; the seed says whether that needs a restart.
+        /// Restores the system defaults: undoing an applied optimisation needs a restart; with none applied there is nothing to restore.
         /// </summary>
         public Result RestoreToDefault(bool force)
         {
             lock (State)
             {
-                Log($"system defaults restored ({State.RestoreState})");
-                return SettingsChangeResult.Success(State.RestoreState);
+                var restoreState = State.OptimizationApplied ? ValueSetState.RebootRequired : ValueSetState.Applied;
+                State.OptimizationApplied = false;
+                State.Save();
+                Log($"system defaults restored ({restoreState})");
+                return SettingsChangeResult.Success(restoreState);
             }
         }
 
@@ -595,7 +660,6 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 return ServiceState.Copy(State.Workload);
             }
         }
@@ -606,6 +670,8 @@ namespace RalveZa.Client
             {
                 State.Workload = new WorkloadAnalysisInfo { StartTime = DateTime.Now, Duration = durationHours };
                 State.WorkloadRunning = true;
+                State.Arm(WorkloadTimer, State.Workload.StartTime.AddHours(durationHours), false, EndWorkloadAnalysis);
+                State.Save();
                 Log($"workload analysis started for {durationHours} h");
             }
         }
@@ -615,6 +681,8 @@ namespace RalveZa.Client
             lock (State)
             {
                 State.WorkloadRunning = false;
+                State.Disarm(WorkloadTimer);
+                State.Save();
                 Log("workload analysis stopped");
             }
         }
@@ -623,7 +691,6 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 return State.WorkloadRunning;
             }
         }
@@ -632,7 +699,6 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 return State.Workload.EndTime == DateTime.MaxValue ? null : State.WorkloadReport;
             }
         }
@@ -641,7 +707,6 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 return ServiceState.Copy(State.SystemAnalysis);
             }
         }
@@ -652,6 +717,9 @@ namespace RalveZa.Client
             {
                 State.SystemAnalysis = new SystemAnalysisInfo { StartTime = DateTime.Now, ReportFrequency = frequencyHours, ReportCount = reportCount };
                 State.SystemAnalysisRunning = true;
+                State.SystemReports.Clear();
+                ArmNextSystemReport();
+                State.Save();
                 Log($"system analysis started: {reportCount} reports every {frequencyHours} h");
             }
         }
@@ -660,8 +728,9 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 State.SystemAnalysisRunning = false;
+                State.Disarm(SystemAnalysisTimer);
+                State.Save();
                 Log("system analysis stopped");
             }
         }
@@ -670,7 +739,6 @@ namespace RalveZa.Client
         {
             lock (State)
             {
-                UpdateAnalyses();
                 return State.SystemAnalysisRunning;
             }
         }
@@ -700,28 +768,112 @@ namespace RalveZa.Client
         }
 
         /// <summary>
-        /// Ends the runs whose time is over: a finished run has an end time (its report is the seed's report).
+        /// At the end of its hours the workload run ends: its report is the seed's sample with the times scaled to the run.
         /// </summary>
-        private static void UpdateAnalyses()
+        private static void EndWorkloadAnalysis()
         {
-            var now = DateTime.Now;
-            var workload = State.Workload;
-            if (State.WorkloadRunning && now >= workload.StartTime.AddHours(workload.Duration))
+            lock (State)
             {
+                if (!State.WorkloadRunning)
+                {
+                    return;
+                }
+                var workload = State.Workload;
                 State.WorkloadRunning = false;
                 workload.EndTime = workload.StartTime.AddHours(workload.Duration);
-            }
-
-            var system = State.SystemAnalysis;
-            if (State.SystemAnalysisRunning)
-            {
-                var elapsedReports = system.ReportFrequency == 0 ? system.ReportCount : Math.Floor((now - system.StartTime).TotalHours / system.ReportFrequency);
-                system.GeneratedReportCount = (uint)Math.Min(system.ReportCount, elapsedReports);
-                if (system.GeneratedReportCount > 0)
+                if (File.Exists(State.WorkloadSample))
                 {
-                    system.EndTime = system.StartTime.AddHours(system.ReportFrequency * system.GeneratedReportCount);
+                    var report = XDocument.Load(State.WorkloadSample);
+                    var times = report.Descendants().Attributes("Time").ToList();
+                    var scale = workload.Duration * 60 / times.Select(time => (double)time).DefaultIfEmpty(1).Max();
+                    times.ForEach(time => time.Value = XmlConvert.ToString((double)time * scale));
+                    State.WorkloadReport = Path.Combine(ServiceState.DataFolder, "WorkloadReport.xml");
+                    Directory.CreateDirectory(ServiceState.DataFolder);
+                    report.Save(State.WorkloadReport);
                 }
-                State.SystemAnalysisRunning = system.GeneratedReportCount < system.ReportCount;
+                Log($"workload analysis ended; report {State.WorkloadReport}");
+                Announce("AnalysisWorkloadComplete", "Toast_AnalysisWorkloadComplete", GenericToastAction.NetworkAnalysisComplete);
+            }
+            LaunchNotify();
+        }
+
+        /// <summary>
+        /// The next report of the system analysis is due one period after the last.
+        /// </summary>
+        private static void ArmNextSystemReport()
+        {
+            var system = State.SystemAnalysis;
+            State.Arm(SystemAnalysisTimer, system.StartTime.AddHours(system.ReportFrequency * (system.GeneratedReportCount + 1.0)), false, () =>
+            {
+                bool ended;
+                lock (State)
+                {
+                    if (!State.SystemAnalysisRunning)
+                    {
+                        return;
+                    }
+                    var report = new SystemReport
+                    {
+                        FilePath = State.SystemReportSamples.Count == 0 ? null : State.SystemReportSamples[(int)(system.GeneratedReportCount % State.SystemReportSamples.Count)],
+                        StartTime = system.StartTime.AddHours(system.ReportFrequency * (double)system.GeneratedReportCount),
+                        EndTime = system.StartTime.AddHours(system.ReportFrequency * (system.GeneratedReportCount + 1.0))
+                    };
+                    State.SystemReports.Add(report);
+                    system.GeneratedReportCount++;
+                    system.EndTime = report.EndTime;
+                    ended = system.GeneratedReportCount >= system.ReportCount;
+                    State.SystemAnalysisRunning = !ended;
+                    Log($"system report {system.GeneratedReportCount} of {system.ReportCount}: {report.FilePath}");
+                    if (ended)
+                    {
+                        Announce("SystemAnalysisComplete", "Toast_AnalysisSystemComplete", GenericToastAction.AnalysisComplete);
+                    }
+                    else
+                    {
+                        ArmNextSystemReport();
+                    }
+                    State.Save();
+                }
+                if (ended)
+                {
+                    LaunchNotify();
+                }
+            });
+        }
+
+        /// <summary>
+        /// Queues the analytics page's refresh and the completion toast (texts from the UI's string table, a button and a body
+        /// click that open the report).
+        /// </summary>
+        private static void Announce(string friendlyName, string textKey, GenericToastAction action)
+        {
+            State.Toasts.Add(new ToastNotificationModel { Id = Guid.NewGuid(), FriendlyName = "AnalyticsDataChanged", Contract = nameof(IAnalytics) });
+            var toast = new ToastNotificationModel
+            {
+                Id = Guid.NewGuid(),
+                FriendlyName = friendlyName,
+                Contract = nameof(IAnalytics),
+                Url = action.ToString(),
+                Expiry = TimeSpan.FromDays(1)
+            };
+            toast.VisualChildren.Add(new ToastAdaptiveText { Text = textKey + "_Title" });
+            toast.Buttons.Add(new ToastButtonModel { Id = action.ToString(), Text = textKey + "_Button", Type = ToastButtonType.Custom });
+            State.Toasts.Add(toast);
+        }
+
+        /// <summary>
+        /// Asks the program to fetch the toasts, as the service does: it starts the program with the notify link, which the
+        /// running window receives.
+        /// </summary>
+        private static void LaunchNotify()
+        {
+            try
+            {
+                Process.Start(Process.GetCurrentProcess().MainModule.FileName, NotifyLink);
+            }
+            catch (Exception e) when (e is System.ComponentModel.Win32Exception || e is InvalidOperationException)
+            {
+                Trace.TraceWarning($"RalveZa service: cannot start the program with {NotifyLink}: {e.Message}");
             }
         }
 
@@ -729,10 +881,19 @@ namespace RalveZa.Client
 
         #region IToast
 
+        /// <summary>
+        /// The toasts waiting to be shown; none while the user turned notifications off.
+        /// </summary>
         public IEnumerable<ToastNotificationModel> GetList()
         {
             lock (State)
             {
+                if (State.Settings.TryGetValue("IToast.GlobalNotification", out var global) && Equals(global.Value, false))
+                {
+                    return new List<ToastNotificationModel>();
+                }
+                State.SentToasts.UnionWith(State.Toasts.Select(toast => toast.Id));
+                State.Save();
                 return State.Toasts.ToList();
             }
         }
@@ -747,10 +908,21 @@ namespace RalveZa.Client
             }
         }
 
+        /// <summary>
+        /// Records the user's action on a toast the service sent; refuses any other.
+        /// </summary>
         public bool ActionTriggered(ActionInfo actionInfo)
         {
-            Log("toast action " + actionInfo);
-            return actionInfo != null;
+            lock (State)
+            {
+                if (actionInfo == null || !Guid.TryParse(actionInfo.ToastId, out var id) || !State.SentToasts.Contains(id))
+                {
+                    Log($"toast action refused: {actionInfo}");
+                    return false;
+                }
+                Log("toast action " + actionInfo);
+                return true;
+            }
         }
 
         #endregion

@@ -1,5 +1,6 @@
 // Stand-in for the RalveZa service: the one in-process state behind every contract proxy, seeded at first use from
-// ServiceSeed.xml beside the program (or the file named by the RALVEZA_SEED environment variable).
+// ServiceSeed.xml beside the program (or the file named by the RALVEZA_SEED environment variable); what the service is
+// told is saved to %LOCALAPPDATA%\RalveZa\ServiceState.xml and loaded over the seed at the next start.
 namespace RalveZa.Client
 {
     using System;
@@ -30,6 +31,7 @@ namespace RalveZa.Client
             public string Name;
             public Type Type;
             public object Value;
+            public object SeedValue;
             public bool Locked;
             public DependencyFailCode? DependencyFailure;
         }
@@ -59,25 +61,29 @@ namespace RalveZa.Client
 
         public List<LearningApp> LearningApps = new List<LearningApp>();
         public List<AppProfile> Profiles = new List<AppProfile>();
-        public ValueSetState RestoreState;
+        public bool OptimizationApplied;
 
         public DdvStatus DdvStatus = DdvStatus.Unavailable;
         public WorkloadAnalysisInfo Workload = new WorkloadAnalysisInfo();
         public bool WorkloadRunning;
         public string WorkloadReport;
+        public string WorkloadSample;
         public SystemAnalysisInfo SystemAnalysis = new SystemAnalysisInfo();
         public bool SystemAnalysisRunning;
         public SystemInformation SystemInformation = new SystemInformation();
         public ProcessorInformation ProcessorInformation = new ProcessorInformation();
         public List<SystemReport> SystemReports = new List<SystemReport>();
+        public List<string> SystemReportSamples = new List<string>();
 
         public List<ToastNotificationModel> Toasts = new List<ToastNotificationModel>();
+        public HashSet<Guid> SentToasts = new HashSet<Guid>();
 
         #endregion
 
         #region Runtime state
 
         public readonly Dictionary<string, Timer> Timers = new Dictionary<string, Timer>();
+        public readonly Dictionary<string, DateTime> KeptTimers = new Dictionary<string, DateTime>();
         public bool? WalkAwayLockBeforeSnooze;
 
         private readonly Dictionary<int, IMessageListener> _Listeners = new Dictionary<int, IMessageListener>();
@@ -98,7 +104,12 @@ namespace RalveZa.Client
             {
                 lock (_Sync)
                 {
-                    return _Current ?? (_Current = Load(SeedPath));
+                    if (_Current == null)
+                    {
+                        _Current = Load(SeedPath);
+                        InProcessService.ArmTimers(_Current);
+                    }
+                    return _Current;
                 }
             }
         }
@@ -106,6 +117,13 @@ namespace RalveZa.Client
         public static string SeedPath => Environment.GetEnvironmentVariable("RALVEZA_SEED") is string path && path.Length > 0
             ? path
             : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceSeed.xml");
+
+        /// <summary>
+        /// The folder of the saved state and of the reports the stand-in writes.
+        /// </summary>
+        public static string DataFolder => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RalveZa");
+
+        private static string StatePath => Path.Combine(DataFolder, "ServiceState.xml");
 
         #region Listeners
 
@@ -199,7 +217,7 @@ namespace RalveZa.Client
                     Locked = (bool?)e.Attribute("Locked") ?? false,
                     DependencyFailure = e.Attribute("DependencyFailure") is XAttribute failure ? (DependencyFailCode?)ConvertText(failure.Value, typeof(DependencyFailCode)) : null
                 };
-                setting.Value = ConvertText((string)e.Attribute("Value") ?? "", setting.Type);
+                setting.Value = setting.SeedValue = ConvertText((string)e.Attribute("Value") ?? "", setting.Type);
                 state.Settings[setting.Name] = setting;
             }
 
@@ -231,9 +249,9 @@ namespace RalveZa.Client
             state.BetaFeatures = Items(root.Element("RalveZaConfiguration"), "BetaFeature").ToArray();
 
             var appPerformance = root.Element("AppPerformance");
-            state.RestoreState = (ValueSetState)ConvertText((string)appPerformance?.Attribute("RestoreState") ?? "Applied", typeof(ValueSetState));
             state.LearningApps = appPerformance?.Elements("LearningApp").Select(Read<LearningApp>).ToList() ?? state.LearningApps;
             state.Profiles = appPerformance?.Elements("AppProfile").Select(Read<AppProfile>).ToList() ?? state.Profiles;
+            state.OptimizationApplied = state.Profiles.Any(profile => profile.Enabled);
 
             var analytics = root.Element("Analytics");
             if (analytics != null)
@@ -241,16 +259,21 @@ namespace RalveZa.Client
                 state.DdvStatus = (DdvStatus)ConvertText((string)analytics.Attribute("DdvStatus") ?? "Unavailable", typeof(DdvStatus));
                 state.WorkloadRunning = (bool?)analytics.Element("WorkloadAnalysisInfo")?.Attribute("Running") ?? false;
                 state.Workload = Read<WorkloadAnalysisInfo>(analytics.Element("WorkloadAnalysisInfo"));
-                state.WorkloadReport = FullPath((string)analytics.Element("WorkloadReport")?.Attribute("FilePath"));
+                state.WorkloadReport = state.WorkloadSample = FullPath((string)analytics.Element("WorkloadReport")?.Attribute("FilePath"));
                 state.SystemAnalysisRunning = (bool?)analytics.Element("SystemAnalysisInfo")?.Attribute("Running") ?? false;
                 state.SystemAnalysis = Read<SystemAnalysisInfo>(analytics.Element("SystemAnalysisInfo"));
                 state.SystemInformation = Read<SystemInformation>(analytics.Element("SystemInformation"));
                 state.SystemReports = analytics.Elements("SystemReport").Select(Read<SystemReport>).ToList();
                 state.SystemReports.ForEach(report => report.FilePath = FullPath(report.FilePath));
+                state.SystemReportSamples = state.SystemReports.Select(report => report.FilePath).ToList();
             }
 
-            state.Toasts = root.Elements("Toasts").Elements("Toast").Select(ReadToast).ToList();
             WritePerformanceFeed(root.Element("PerformanceFeed"));
+            if (File.Exists(StatePath))
+            {
+                Trace.TraceInformation($"RalveZa service: loading the saved state {StatePath}");
+                state.Restore(XDocument.Load(StatePath).Root);
+            }
             return state;
         }
 
@@ -258,7 +281,7 @@ namespace RalveZa.Client
         /// Writes the seed's feed entries, one JSON object per line, as the service's performance feed log
         /// (%ProgramData%\Torritix\RalveZa\PerformanceFeed.log) when there is no log yet.
         /// </summary>
-        private static void WritePerformanceFeed(XElement feed)
+        public static void WritePerformanceFeed(XElement feed)
         {
             var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
             if (feed == null || File.Exists(path))
@@ -331,53 +354,131 @@ namespace RalveZa.Client
             return item;
         }
 
-        private static ToastNotificationModel ReadToast(XElement e)
-        {
-            var toast = Read<ToastNotificationModel>(e);
-            if (toast.Id == Guid.Empty)
-            {
-                toast.Id = Guid.NewGuid();
-            }
+        #endregion
 
-            KeyValuePair<string, string> Pair(XElement item) => new KeyValuePair<string, string>((string)item.Attribute("Key"), (string)item.Attribute("Value"));
-            foreach (var child in e.Elements())
+        #region Saved state
+
+        /// <summary>
+        /// Writes what the service was told (changed setting values, lists, runs, sent toasts and kept timers) to the state file.
+        /// Call it with the state locked.
+        /// </summary>
+        public void Save()
+        {
+            var root = new XElement("ServiceState",
+                new XAttribute("UpdateAvailable", UpdateAvailable),
+                new XAttribute("OptimizationApplied", OptimizationApplied),
+                WalkAwayLockBeforeSnooze.HasValue ? new XAttribute("WalkAwayLockBeforeSnooze", WalkAwayLockBeforeSnooze.Value) : null,
+                Settings.Values.Where(setting => !Equals(setting.Value, setting.SeedValue)).Select(setting => new XElement("Setting", new XAttribute("Name", setting.Name), new XAttribute("Value", ToText(setting.Value)))),
+                PreferredNetworks.Select(network => new XElement("PreferredNetwork", network)),
+                TrafficPriority.Select(type => new XElement("TrafficPriority", type)),
+                LearningApps.Select(app => Write("LearningApp", app)),
+                Profiles.Select(profile => Write("AppProfile", profile)),
+                Write("WorkloadAnalysisInfo", Workload, new XAttribute("Running", WorkloadRunning)),
+                new XElement("WorkloadReport", WorkloadReport == null ? null : new XAttribute("FilePath", WorkloadReport)),
+                Write("SystemAnalysisInfo", SystemAnalysis, new XAttribute("Running", SystemAnalysisRunning)),
+                SystemReports.Select(report => Write("SystemReport", report)),
+                SentToasts.Select(id => new XElement("SentToast", id)),
+                KeptTimers.Select(timer => new XElement("Timer", new XAttribute("Name", timer.Key), new XAttribute("Due", ToText(timer.Value)))));
+            try
             {
-                switch (child.Name.LocalName)
-                {
-                    case "TextBox": toast.TextBoxes.Add(Read<ToastTextBoxModel>(child)); break;
-                    case "Button": toast.Buttons.Add(Read<ToastButtonModel>(child)); break;
-                    case "ContextMenuItem": toast.ContextMenu.Add(Read<ToastContextMenuItemModel>(child)); break;
-                    case "Data": (toast.NotificationData ?? (toast.NotificationData = new List<KeyValuePair<string, string>>())).Add(Pair(child)); break;
-                    case "Token": toast.WordingTokenDictionary.Add(Pair(child)); break;
-                    case "Dropdown":
-                        var dropdown = Read<ToastDropdownModel>(child);
-                        dropdown.DropdownItems.AddRange(child.Elements("Item").Select(Read<ToastDropdownItemModel>));
-                        toast.Dropdowns.Add(dropdown);
-                        break;
-                    default: toast.VisualChildren.Add(ReadVisual(child)); break;
-                }
+                Directory.CreateDirectory(DataFolder);
+                root.Save(StatePath);
             }
-            return toast;
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                Trace.TraceWarning($"RalveZa service: cannot save the state {StatePath}: {e.Message}");
+            }
         }
 
-        private static object ReadVisual(XElement e)
+        /// <summary>
+        /// Reads back what <see cref="Save"/> wrote, over the seeded state.
+        /// </summary>
+        private void Restore(XElement root)
         {
-            switch (e.Name.LocalName)
+            foreach (var e in root.Elements("Setting"))
             {
-                case "Text": return Read<ToastAdaptiveText>(e);
-                case "Image": return Read<ToastAdaptiveImage>(e);
-                case "ProgressBar": return Read<ToastAdaptiveProgressBar>(e);
-                case "Group":
-                    var group = new ToastAdaptiveGroup();
-                    foreach (var s in e.Elements("Subgroup"))
-                    {
-                        var subgroup = Read<ToastAdaptiveSubgroup>(s);
-                        subgroup.Children.AddRange(s.Elements().Select(ReadVisual));
-                        group.Children.Add(subgroup);
-                    }
-                    return group;
-                default: throw new InvalidDataException($"Unknown toast element {e.Name} in the seed file.");
+                if (Settings.TryGetValue((string)e.Attribute("Name"), out var setting))
+                {
+                    setting.Value = ConvertText((string)e.Attribute("Value"), setting.Type);
+                }
             }
+
+            UpdateAvailable = (bool)root.Attribute("UpdateAvailable");
+            OptimizationApplied = (bool)root.Attribute("OptimizationApplied");
+            WalkAwayLockBeforeSnooze = (bool?)root.Attribute("WalkAwayLockBeforeSnooze");
+            PreferredNetworks = root.Elements("PreferredNetwork").Select(e => e.Value).ToList();
+            TrafficPriority = root.Elements("TrafficPriority").Select(e => (TrafficType)ConvertText(e.Value, typeof(TrafficType))).ToList();
+            LearningApps = root.Elements("LearningApp").Select(Read<LearningApp>).ToList();
+            Profiles = root.Elements("AppProfile").Select(Read<AppProfile>).ToList();
+            Workload = Read<WorkloadAnalysisInfo>(root.Element("WorkloadAnalysisInfo"));
+            WorkloadRunning = (bool)root.Element("WorkloadAnalysisInfo").Attribute("Running");
+            WorkloadReport = (string)root.Element("WorkloadReport").Attribute("FilePath");
+            SystemAnalysis = Read<SystemAnalysisInfo>(root.Element("SystemAnalysisInfo"));
+            SystemAnalysisRunning = (bool)root.Element("SystemAnalysisInfo").Attribute("Running");
+            SystemReports = root.Elements("SystemReport").Select(Read<SystemReport>).ToList();
+            SentToasts = new HashSet<Guid>(root.Elements("SentToast").Select(e => Guid.Parse(e.Value)));
+            foreach (var e in root.Elements("Timer"))
+            {
+                KeptTimers[(string)e.Attribute("Name")] = (DateTime)ConvertText((string)e.Attribute("Due"), typeof(DateTime));
+            }
+        }
+
+        /// <summary>
+        /// An element whose attributes are the item's properties that differ from a new item's (as <see cref="Read{T}"/> reads them).
+        /// </summary>
+        private static XElement Write<T>(string name, T item, params object[] more) where T : new()
+        {
+            var blank = new T();
+            return new XElement(name, typeof(T).GetProperties()
+                .Where(property => property.CanWrite && !Equals(property.GetValue(item), property.GetValue(blank)))
+                .Select(property => new XAttribute(property.Name, ToText(property.GetValue(item)))), more);
+        }
+
+        /// <summary>
+        /// Seed text (invariant culture; times as yyyy-MM-ddTHH:mm:ss) of a value, as <see cref="ConvertText"/> reads it.
+        /// </summary>
+        private static string ToText(object value) => value is DateTime time ? time.ToString("s") : Convert.ToString(value, CultureInfo.InvariantCulture);
+
+        #endregion
+
+        #region Timers
+
+        /// <summary>
+        /// Calls <paramref name="fire"/> at <paramref name="due"/> (at once when that is past) in place of the timer of the same
+        /// name; a kept timer's due time is saved with the state. Call it with the state locked.
+        /// </summary>
+        public void Arm(string name, DateTime due, bool kept, Action fire)
+        {
+            Disarm(name);
+            if (kept)
+            {
+                KeptTimers[name] = due;
+            }
+
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                lock (this)
+                {
+                    if (!Timers.TryGetValue(name, out var current) || current != timer)
+                    {
+                        return;
+                    }
+                    Disarm(name);
+                }
+                fire();
+            }, null, TimeSpan.FromTicks(Math.Max(0, (due - DateTime.Now).Ticks)), Timeout.InfiniteTimeSpan);
+            Timers[name] = timer;
+        }
+
+        public void Disarm(string name)
+        {
+            if (Timers.TryGetValue(name, out var timer))
+            {
+                timer.Dispose();
+                Timers.Remove(name);
+            }
+            KeptTimers.Remove(name);
         }
 
         #endregion
