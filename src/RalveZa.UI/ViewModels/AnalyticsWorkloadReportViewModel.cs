@@ -383,48 +383,55 @@ namespace RalveZa.UI.ViewModels
         private async void LoadReport()
         {
             _eventAggregator.PublishOnUIThread("StartWaitGeneric");
-            await Task.Run(() =>
+            try
             {
-                _sysInfo = AnalyticsService.GetSystemInformation();
-                _reportFile = AnalyticsService.GetWorkloadReport();
-                WorkloadAnalysisInfo info = AnalyticsService.GetWorkloadAnalysisInfo();
-                DateTime start = info.StartTime;
-                // End time could be up to a day off in some timezones
-                // Overwrite it with a more all timezone approach.
-                DateTime end = info.EndTime;
-                var duration = TimeSpan.FromHours(info.Duration);
-                if ((end - start) > duration)
+                await Task.Run(() =>
                 {
-                    end = start + duration;
-                }
-                else
-                {
-                    duration = TimeSpan.FromMinutes(Math.Ceiling((end - start).TotalMinutes));
-                    end      = start + duration;
-                }
-
-                WorkloadAnalysis analysis = WorkloadAnalysis.Deserialize(_reportFile);
-                if (null != analysis && 0 < (analysis.Workloads?.Count ?? 0))
-                {
-                    var models = new List<AnalyticsWorkloadModel>();
-                    analysis.Workloads.Sort((Workload x, Workload y) => x.Type.CompareTo(y.Type));
-                    analysis.Workloads.ForEach(workload => {
-                        AnalyticsWorkloadModel model = CreateWorkloadModel(0, duration.TotalMinutes, workload);
-                        if (null != model)
-                        {
-                            models.Add(model);
-                        }
-                    });
-                    if (0 < models.Count)
+                    _sysInfo = AnalyticsService.GetSystemInformation();
+                    _reportFile = AnalyticsService.GetWorkloadReport();
+                    WorkloadAnalysisInfo info = AnalyticsService.GetWorkloadAnalysisInfo();
+                    DateTime start = info.StartTime;
+                    // End time could be up to a day off in some timezones
+                    // Overwrite it with a more all timezone approach.
+                    DateTime end = info.EndTime;
+                    var duration = TimeSpan.FromHours(info.Duration);
+                    if ((end - start) > duration)
                     {
-                        ReportBeginTime = start;
-                        ReportEndTime   = end;
-                        Workloads       = models;
+                        end = start + duration;
                     }
-                    return;
-                }
-                _Logger.Error("Unable to open workload report file.");
-            });
+                    else
+                    {
+                        duration = TimeSpan.FromMinutes(Math.Ceiling((end - start).TotalMinutes));
+                        end      = start + duration;
+                    }
+
+                    WorkloadAnalysis analysis = WorkloadAnalysis.Deserialize(_reportFile);
+                    if (null != analysis && 0 < (analysis.Workloads?.Count ?? 0))
+                    {
+                        var models = new List<AnalyticsWorkloadModel>();
+                        analysis.Workloads.Sort((Workload x, Workload y) => x.Type.CompareTo(y.Type));
+                        analysis.Workloads.ForEach(workload => {
+                            AnalyticsWorkloadModel model = CreateWorkloadModel(0, duration.TotalMinutes, workload);
+                            if (null != model)
+                            {
+                                models.Add(model);
+                            }
+                        });
+                        if (0 < models.Count)
+                        {
+                            ReportBeginTime = start;
+                            ReportEndTime   = end;
+                            Workloads       = models;
+                        }
+                        return;
+                    }
+                    _Logger.Error("Unable to open workload report file.");
+                });
+            }
+            catch (Exception ex)
+            {
+                _Logger.Error("Unable to load the workload report.", ex);
+            }
             _eventAggregator.PublishOnUIThread("StopWait");
         }
 

@@ -388,7 +388,7 @@ namespace RalveZa.UI.Tutorials
             }
             else
             {
-                Progress = (MaxProgress / (TotalSlides - 1)) * _index;
+                Progress = MaxProgress * _index / (TotalSlides - 1);
             }
 
             UpdateProgressButtonTitle(Progress);

@@ -47,22 +47,31 @@ namespace RalveZa.UI.ViewModels
         private async void LoadReport()
         {
             _eventAggregator.PublishOnUIThread("StartWaitGeneric");
-            await Task.Run(() =>
+            try
             {
-                _sysInfo = AnalyticsService.GetSystemInformation();
-
-                reports = AnalyticsService.GetSystemReports();
-                foreach (var report in reports)
+                await Task.Run(() =>
                 {
-                    AnalyticsSystemReportModel thisReport = new AnalyticsSystemReportModel(report.FilePath, new DdvSystemReportReader(), report.StartTime, report.EndTime);
-                    SystemReports.Add(thisReport);
-                }
+                    _sysInfo = AnalyticsService.GetSystemInformation();
 
-                NotifyOfPropertyChange("SystemReports");
-                NotifyOfPropertyChange("SelectedReportIndex");
-                NotifyOfPropertyChange("SelectedReport");
+                    reports = AnalyticsService.GetSystemReports();
+                    var systemReports = new List<AnalyticsSystemReportModel>();
+                    foreach (var report in reports)
+                    {
+                        AnalyticsSystemReportModel thisReport = new AnalyticsSystemReportModel(report.FilePath, new DdvSystemReportReader(), report.StartTime, report.EndTime);
+                        systemReports.Add(thisReport);
+                    }
+                    _systemReports = systemReports;
 
-            });
+                    NotifyOfPropertyChange("SystemReports");
+                    NotifyOfPropertyChange("SelectedReportIndex");
+                    NotifyOfPropertyChange("SelectedReport");
+
+                });
+            }
+            catch (Exception ex)
+            {
+                _Logger.Error("Unable to load the system reports.", ex);
+            }
             _eventAggregator.PublishOnUIThread("StopWait");
         }
 

@@ -107,7 +107,7 @@ namespace RalveZa.UI.ViewModels
             int mcuCount = 0;
             foreach (MostCommonlyUsedApp mcuItem in mcuList)
             {
-                if (_performanceApps.Count - 1 != mcuCount)
+                if (_performanceAppCount != mcuCount)
                 {
                     var duplicateApp = _performanceApps.FirstOrDefault(p => p.Name == AppPerformanceService.ReplaceInvalidCharacters(mcuItem.Name) ||
                                         p.ProcessPath?.ToUpper() == mcuItem.FullPath?.ToUpper());

@@ -359,11 +359,13 @@ namespace RalveZa.UI.ViewModels
                 Match m = Regex.Match(driverDownloadUrl.AbsoluteUri, pattern);
                 if (m.Success)
                 {
-                    Process process = new Process
+                    using (Process process = new Process
                     {
                         StartInfo = new ProcessStartInfo(driverDownloadUrl.AbsoluteUri)
-                    };
-                    process.Start();
+                    })
+                    {
+                        process.Start();
+                    }
                 }
             }
             _Logger.Info("Download drvier link clicked");

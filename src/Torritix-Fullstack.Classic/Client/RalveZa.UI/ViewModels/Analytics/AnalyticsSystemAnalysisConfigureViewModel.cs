@@ -108,7 +108,7 @@ namespace RalveZa.UI.ViewModels
             navigation?.GoBack();
         }
 
-        private static readonly ILog _Logger = LogManager.GetLogger(typeof(AnalyticsWorkloadAnalysisConfigureViewModel));
+        private static readonly ILog _Logger = LogManager.GetLogger(typeof(AnalyticsSystemAnalysisConfigureViewModel));
 
         private uint _reportCount;
         private bool _displaySystemReportTimeMenu;
