@@ -24,6 +24,7 @@ namespace RalveZa.UI.Helpers
                 timer.Tick += (sender, e) =>
                 {
                     timer.Stop();
+                    _Timers.Remove(action);
                     action();
                 };
                 _Timers[action] = timer;

@@ -17,6 +17,7 @@ namespace RalveZa.UI.Helpers
     /// </remarks>
     internal class RenewViewHelper : IRenewViewHelper
     {
+        private static readonly ILog _Logger = LogManager.GetLogger(typeof(RenewViewHelper));
         private readonly HashSet<string> _NotifyHashSet;
 
         /// <summary>
@@ -47,8 +48,9 @@ namespace RalveZa.UI.Helpers
                         () => IoC.Get<IEventAggregator>().PublishOnUIThread(refreshFriendlyName));
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                _Logger.Error("Failed to publish the refresh event " + refreshFriendlyName + ".", e);
             }
         }
     }

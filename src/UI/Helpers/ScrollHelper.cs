@@ -28,7 +28,7 @@ namespace RalveZa.UI.Helpers
             return obj.GetValue(ScrollRedirectToProperty);
         }
 
-        public static void SetScrollRedirectTo(DependencyObject obj, double value)
+        public static void SetScrollRedirectTo(DependencyObject obj, object value)
         {
             obj.SetValue(ScrollRedirectToProperty, value);
         }
@@ -37,11 +37,16 @@ namespace RalveZa.UI.Helpers
         {
             if (d is ScrollViewer sv)
             {
-                sv.Loaded += (s, _) =>
-                {
-                    InstallGotFocusEvent(sv, sv.Content);
-                };
+                sv.Loaded -= OnScrollViewerLoaded;
+                sv.Loaded += OnScrollViewerLoaded;
             }
+        }
+
+        private static void OnScrollViewerLoaded(object s, RoutedEventArgs _)
+        {
+            var sv = (ScrollViewer)s;
+            sv.Loaded -= OnScrollViewerLoaded;
+            InstallGotFocusEvent(sv, sv.Content);
         }
 
         private static void InstallGotFocusEvent(ScrollViewer sv, object obj)
@@ -113,20 +118,26 @@ namespace RalveZa.UI.Helpers
         {
             if (d is UIElement element)
             {
-                if (e.NewValue is UIElement redirectTarget)
+                element.PreviewMouseWheel -= OnRedirectedMouseWheel;
+                if (e.NewValue is UIElement)
                 {
-                    element.PreviewMouseWheel += (s, args) =>
-                    {
-                        args.Handled = true;
-                        var e2 = new System.Windows.Input.MouseWheelEventArgs(
-                            args.MouseDevice, args.Timestamp, args.Delta)
-                        {
-                            RoutedEvent = UIElement.MouseWheelEvent,
-                            Source = s
-                        };
-                        redirectTarget.RaiseEvent(e2);
-                    };
+                    element.PreviewMouseWheel += OnRedirectedMouseWheel;
                 }
+            }
+        }
+
+        private static void OnRedirectedMouseWheel(object s, System.Windows.Input.MouseWheelEventArgs args)
+        {
+            if (GetScrollRedirectTo((DependencyObject)s) is UIElement redirectTarget)
+            {
+                args.Handled = true;
+                var e2 = new System.Windows.Input.MouseWheelEventArgs(
+                    args.MouseDevice, args.Timestamp, args.Delta)
+                {
+                    RoutedEvent = UIElement.MouseWheelEvent,
+                    Source = s
+                };
+                redirectTarget.RaiseEvent(e2);
             }
         }
     }

@@ -109,7 +109,11 @@ namespace RalveZa.UI.Helpers
             {
                 using (var controller = new ServiceController(serviceName))
                 {
-                    controller.WaitForStatus(ServiceControllerStatus.StopPending);
+                    while (controller.Status != ServiceControllerStatus.StopPending && controller.Status != ServiceControllerStatus.Stopped)
+                    {
+                        System.Threading.Thread.Sleep(250);
+                        controller.Refresh();
+                    }
                 }
 
                 handler();

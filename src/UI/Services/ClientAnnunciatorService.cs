@@ -73,7 +73,7 @@ namespace RalveZa.UI.Services
                         {
                             eventAggregator.Publish(new MessageTypes.ClientAnnunciatorMessage(ClientAnnunciatorMessageType.SettingsChangedMessage, new List<Type>() { typeof(DashboardViewModel) }), action => Task.Factory.StartNew(action, TaskCreationOptions.AttachedToParent));
                         }
-                        else if (settingNameList.Contains("IRalveZaConfiguration.StickyBanners") == true)
+                        if (settingNameList.Contains("IRalveZaConfiguration.StickyBanners") == true)
                         {
                             eventAggregator.Publish(new MessageTypes.ClientAnnunciatorMessage(ClientAnnunciatorMessageType.SettingsChangedMessage, new List<Type>() { typeof(AppPerformancePluginSettingsViewModel), typeof(ProximitySensorPluginSettingsViewModel) }), action => Task.Factory.StartNew(action, TaskCreationOptions.AttachedToParent));
                         }

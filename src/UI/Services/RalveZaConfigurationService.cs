@@ -12,7 +12,7 @@ namespace RalveZa.UI.Services
     /// </summary>
     public class RalveZaConfigurationSerivce : BaseCoreService
     {
-        private static readonly ILog _Logger = LogManager.GetLogger(typeof(NetworkService));
+        private static readonly ILog _Logger = LogManager.GetLogger(typeof(RalveZaConfigurationSerivce));
         private static IRalveZaConfiguration _ralveZaConfiguration = null;
 
         private static IRalveZaConfiguration RalveZaConfiguration => _ralveZaConfiguration ?? (_ralveZaConfiguration = TheDoClient.Create<IRalveZaConfiguration>(new ClientInfo(App.RalveZaClientName, App.CurrentVersion)));

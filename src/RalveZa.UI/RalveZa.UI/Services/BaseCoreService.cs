@@ -39,8 +39,9 @@ namespace RalveZa.UI.Services
                 this._isEnabled = (bool)this.GetSettingValue(StateSettingName);
                 this._stateLocked = this.GetSettingLocked(StateSettingName);
             }
-            catch
+            catch (Exception e)
             {
+                _Logger.Error("InitValues: failed to get the setting " + StateSettingName + ".", e);
             }
         }
 

@@ -58,9 +58,9 @@ namespace RalveZa.UI.Services
                 {
                     _plugins.Add(networkPlugin);
                 }
-            }
 
-            return _plugins;
+                return _plugins;
+            }
         }
 
         public T GetPlugin<T>() where T : Plugin
@@ -68,7 +68,10 @@ namespace RalveZa.UI.Services
             if (!typeof(T).IsSubclassOf(typeof(Plugin)))
                 throw new Exception(typeof(T) + " is not a subclass of type Plugin.");
 
-            return (T)_plugins.FirstOrDefault(p => p.GetType() == typeof(T));
+            lock (_plugInsLock)
+            {
+                return (T)_plugins.FirstOrDefault(p => p.GetType() == typeof(T));
+            }
         }
     }
 }

@@ -50,8 +50,9 @@ namespace RalveZa.UI.Services
                 this._stateLocked = this.GetSettingLocked(this.StateSettingName);
                 this._lockTimerLocked = this.GetSettingLocked("IProximitySensor.WalkAwayLockTimer");
             }
-            catch
+            catch (Exception e)
             {
+                _Logger.Error("Proximity: InitValues failed to get the settings.", e);
             }
         }
 
@@ -107,10 +108,13 @@ namespace RalveZa.UI.Services
                 try
                 {
                     Result result = SetSettingValue(StateSettingName, value);
-                    this._isEnabled = value;
                     if (result is CancelChangeResult || result is FailResult)
                     {
                         this._proximityPluginFailed = true;
+                    }
+                    else
+                    {
+                        this._isEnabled = value;
                     }
                 }
                 catch (Exception)

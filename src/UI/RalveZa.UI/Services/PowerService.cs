@@ -1,4 +1,5 @@
 using Torritix.Asimov.Logger;
+using RalveZa.Contract.Settings;
 using RalveZa.Contract.Fault;
 using RalveZa.UI.Models;
 using RalveZa.UI.Strings;
@@ -107,7 +108,8 @@ namespace RalveZa.UI.Services
 
         private DynamicChargeStatus CheckDynamicChargePluginAvailable()
         {
-
+            _isDynamicChargeInSoftDependencyFailure = false;
+            _dynamicChargeFailureInfoText = string.Empty;
             try
             {
                 _dynamicChargeEnabled = (bool)GetSettingValue("IDynamicCharge.State");
@@ -257,8 +259,8 @@ namespace RalveZa.UI.Services
             // set adaptive battery if needed   
             if ((value ^ _adaptiveBatteryEnabled) && !(_adaptiveBatteryLocked))
             {
-                SetSettingValue("IBatteryExtender.State", value);
-                _adaptiveBatteryEnabled = value;                
+                if (SettingsChangeResultEx.IsSucceeded(SetSettingValue("IBatteryExtender.State", value)))
+                    _adaptiveBatteryEnabled = value;
             }
 
             if (AdaptiveBatteryOnly)//avoid if adaptive battery and dynamic charging are switch options.
@@ -267,8 +269,8 @@ namespace RalveZa.UI.Services
             // set dynamic charge if needed
             if ((value ^ _dynamicChargeEnabled) && !(_dynamicChargeLocked))
             {
-                SetSettingValue("IDynamicCharge.State", value);
-                _dynamicChargeEnabled = value;
+                if (SettingsChangeResultEx.IsSucceeded(SetSettingValue("IDynamicCharge.State", value)))
+                    _dynamicChargeEnabled = value;
             }
         }
 
@@ -302,8 +304,11 @@ namespace RalveZa.UI.Services
             {
                 try
                 {
-                    SetSettingValue("IBatteryExtender.State", value);
-                    _adaptiveBatteryEnabled = value;
+                    if (SettingsChangeResultEx.IsSucceeded(SetSettingValue("IBatteryExtender.State", value)))
+                    {
+                        _adaptiveBatteryEnabled = value;
+                        _isEnabled = _adaptiveBatteryEnabled || _dynamicChargeEnabled;
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -334,8 +339,11 @@ namespace RalveZa.UI.Services
                     // only attempt to set the state if is failure free.
                     if(_dynamicChargePluginStatus == DynamicChargeStatus.Normal)
                     {
-                        SetSettingValue("IDynamicCharge.State", value);
-                        _dynamicChargeEnabled = value;
+                        if (SettingsChangeResultEx.IsSucceeded(SetSettingValue("IDynamicCharge.State", value)))
+                        {
+                            _dynamicChargeEnabled = value;
+                            _isEnabled = _adaptiveBatteryEnabled || _dynamicChargeEnabled;
+                        }
                     }
                     else
                     {
