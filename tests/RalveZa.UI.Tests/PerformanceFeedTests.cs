@@ -1,5 +1,8 @@
 namespace RalveZa.UI.Tests {
     using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Collections.Specialized;
     using System.IO;
     using System.Linq;
     using RalveZa.UI.Helpers;
@@ -47,6 +50,21 @@ namespace RalveZa.UI.Tests {
 
             Assert.Equal("Battery at " + 0.15.ToString("P0") + "\ncharge soon", feed.GetMessage);
             Assert.Equal("Power events", feed.GetCategory);
+        }
+
+        [Fact]
+        public void FeedsByDate_IndexerAddsANewDayAndReplacesAnExistingOne_TellingBindings() {
+            var day = new DateTime(2026, 12, 1);
+            var feeds = new ObservableDictionary<DateTime, ObservableCollection<PerformanceFeedModel>>(new Dictionary<DateTime, ObservableCollection<PerformanceFeedModel>>());
+            var actions = new List<NotifyCollectionChangedAction>();
+            feeds.CollectionChanged += (sender, e) => actions.Add(e.Action);
+            var latest = new ObservableCollection<PerformanceFeedModel>();
+
+            feeds[day] = new ObservableCollection<PerformanceFeedModel>();
+            feeds[day] = latest;
+
+            Assert.Same(latest, feeds[day]);
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Add, NotifyCollectionChangedAction.Replace }, actions.ToArray());
         }
     }
 }

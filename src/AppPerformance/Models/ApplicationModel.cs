@@ -47,6 +47,10 @@ namespace RalveZa.UI.Models
                 NotifyPropertyChanged("IsDeactivated");
                 NotifyPropertyChanged("IsExportable");
                 NotifyPropertyChanged("IsImported");
+                NotifyPropertyChanged("ShowEnable");
+                NotifyPropertyChanged("ShowDisable");
+                NotifyPropertyChanged("IsScoreAvailable");
+                NotifyPropertyChanged("ActionBarWidth");
             }
         }
 
@@ -68,7 +72,7 @@ namespace RalveZa.UI.Models
             set
             {
                 _cpuPercentScore = value;
-                this.NotifyOfPropertyChange(() => this.CpuPercentScore);
+                NotifyPropertyChanged();
             }
         }
 
@@ -78,7 +82,7 @@ namespace RalveZa.UI.Models
             set
             {
                 _storagePercentScore = value;
-                this.NotifyOfPropertyChange(() => this.StoragePercentScore);
+                NotifyPropertyChanged();
             }
         }
 

@@ -56,7 +56,7 @@ namespace RalveZa.UI.Models
 
             set
             {
-                _Dictionary.Add(key, value);
+                Replace(key, value);
             }
         }
 
@@ -218,7 +218,7 @@ namespace RalveZa.UI.Models
         /// <returns>true if item was found</returns>
         public bool Remove(KeyValuePair<TKey, TValue> item)
         {
-            return _Remove(item.Key);
+            return Contains(item) && _Remove(item.Key);
         }
 
         /// <summary>
@@ -267,12 +267,13 @@ namespace RalveZa.UI.Models
             if (!_Dictionary.TryGetValue(key, out oldValue))
             {
                 _Add(key, value);
+                return;
             }
 
             _Dictionary[key] = value;
 
             this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Values"));
-            this.CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset, new KeyValuePair<TKey, TValue>(key, value), new KeyValuePair<TKey, TValue>(key, oldValue)));
+            this.CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, new KeyValuePair<TKey, TValue>(key, value), new KeyValuePair<TKey, TValue>(key, oldValue)));
         }
     }
 }

@@ -171,7 +171,7 @@ namespace RalveZa.UI.Models
                 if (!string.IsNullOrEmpty(link) && Regex.Match(link, @"^https:\/\/www\.vendor-support\.example\/support\/home\/en\-US\/product\-support\/servicetag\/[\w]+\/drivers\?ref=ralveza$").Success)
                 {
                     var processStartInfo = new ProcessStartInfo(link);
-                    new Process { StartInfo = processStartInfo }.Start();
+                    Process.Start(processStartInfo)?.Dispose();
                 }
             }
         }
@@ -211,7 +211,7 @@ namespace RalveZa.UI.Models
                 result = result.Replace("{" + data.Key + "}", cleanValue);
             }
 
-            return Regex.Replace(result, @"(\n|\r|\r\n) *", "\n");
+            return Regex.Replace(result, @"(\r\n|\n|\r) *", "\n");
         }
     }
 }

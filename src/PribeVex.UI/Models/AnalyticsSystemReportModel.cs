@@ -172,7 +172,7 @@ namespace RalveZa.UI.Models
             double fullCharge = 0;
             try
             {
-                fullCharge = double.Parse(this._ddvSystemReportReader.GetValue(battery, "FullChargeCapacity", "0.0"));
+                fullCharge = double.Parse(this._ddvSystemReportReader.GetValue(battery, "FullChargeCapacity", "0.0"), CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -182,7 +182,7 @@ namespace RalveZa.UI.Models
             double designCapacity = 1;
             try
             {
-                designCapacity = double.Parse(this._ddvSystemReportReader.GetValue(battery, "Design_Capacity_mAH", "1.0"));
+                designCapacity = double.Parse(this._ddvSystemReportReader.GetValue(battery, "Design_Capacity_mAH", "1.0"), CultureInfo.InvariantCulture);
             }
             catch
             {

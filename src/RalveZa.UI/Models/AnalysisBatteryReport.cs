@@ -34,7 +34,7 @@ namespace RalveZa.UI.Models
         {
             get
             {
-                bool isMulti = !(HoursOnActive < 1);
+                bool isMulti = !(HoursOnActive <= 1);
                 return $"{HoursOnActive} {(isMulti ? Resources.ResourceManager.GetString("A11y_Analytics_Hours", Resources.Culture) : Resources.ResourceManager.GetString("A11y_Analytics_Hour", Resources.Culture))}";
             }
         }
@@ -45,7 +45,7 @@ namespace RalveZa.UI.Models
         {
             get
             {
-                bool isMulti = !(HoursOnIdle < 1);
+                bool isMulti = !(HoursOnIdle <= 1);
                 return $"{HoursOnIdle} {(isMulti ? Resources.ResourceManager.GetString("A11y_Analytics_Hours", Resources.Culture) : Resources.ResourceManager.GetString("A11y_Analytics_Hour", Resources.Culture))}";
             }
         }
@@ -63,7 +63,7 @@ namespace RalveZa.UI.Models
         public void CalcBatteryPieData()
         {
             // Calculate metrics
-            if (HoursOnTotal <= 0)
+            if (!(HoursOnTotal > 0) || !HoursOnActive.HasValue || !HoursOnIdle.HasValue)
             {
                 return;
             }

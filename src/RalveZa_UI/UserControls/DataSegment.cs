@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 namespace RalveZa.UI.UserControls
 {
-    public class DataSegment
+    public class DataSegment : INotifyPropertyChanged
     {
 
         private string name;

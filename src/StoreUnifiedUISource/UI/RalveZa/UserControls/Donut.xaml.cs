@@ -31,7 +31,25 @@ namespace RalveZa.UI.UserControls
             get { return values; }
             set
             {
+                if (values != null)
+                {
+                    values.CollectionChanged -= values_CollectionChanged;
+                    foreach (DataSegment segment in values)
+                    {
+                        segment.PropertyChanged -= pieSegment_PropertyChanged;
+                    }
+                }
+
                 values = value;
+                if (values != null)
+                {
+                    values.CollectionChanged += values_CollectionChanged;
+                    foreach (DataSegment segment in values)
+                    {
+                        segment.PropertyChanged += pieSegment_PropertyChanged;
+                    }
+                }
+
                 ResetPie();
              }
         }
@@ -45,6 +63,11 @@ namespace RalveZa.UI.UserControls
             get { return _CenterText; }
             set
             {
+                if (_CenterText != null && _CenterText != value)
+                {
+                    mainGrid.Children.Remove(_CenterText);
+                }
+
                 _CenterText = value;
                 ResetPie();
             }

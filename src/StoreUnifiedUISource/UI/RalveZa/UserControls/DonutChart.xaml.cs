@@ -21,6 +21,14 @@ namespace RalveZa.UI.UserControls
             get { return values; }
             set
             {
+                if (values != null)
+                {
+                    foreach (DataSegment segment in values)
+                    {
+                        segment.PropertyChanged -= PieSegment_PropertyChanged;
+                    }
+                }
+
                 values = value;
                 Pie.Data = value;
                 if (values != null)
