@@ -23,7 +23,10 @@ namespace RalveZa.UI.Helpers
                 return false;
             }
 
-            return new Process { StartInfo = new ProcessStartInfo(deepLinkUrl) }.Start();
+            using (var process = new Process { StartInfo = new ProcessStartInfo(deepLinkUrl) })
+            {
+                return process.Start();
+            }
         }
 
         /// <summary>

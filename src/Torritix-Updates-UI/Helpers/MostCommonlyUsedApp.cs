@@ -281,7 +281,7 @@ namespace RalveZa.Helpers
             {
                 using (var rkMcu = localKey.OpenSubKey(registryPath))
                 {
-                    foreach (string valueName in rkMcu.GetValueNames())
+                    foreach (string valueName in rkMcu?.GetValueNames() ?? Array.Empty<string>())
                     {
                         RegistryValueKind valueKind = rkMcu.GetValueKind(valueName);
                         if (valueKind == RegistryValueKind.Binary)
@@ -316,6 +316,7 @@ namespace RalveZa.Helpers
                             {
                                 result[appModelId.ToUpper()] = mcuItem;
                             }
+                            item?.Dispose();
                         }
                     }
                 }

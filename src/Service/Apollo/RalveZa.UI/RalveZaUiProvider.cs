@@ -83,9 +83,10 @@ namespace RalveZa.UI
                 return false;
             }
 
+            var waitServiceCancellation = new CancellationTokenSource();
             Task waitServiceTask = Task.Run(() =>
             {
-                while (true)
+                while (!waitServiceCancellation.IsCancellationRequested)
                 {
                     if (IsRalveZaServiceStarted()) break;
 
@@ -97,6 +98,7 @@ namespace RalveZa.UI
             Task winTask = Task.WhenAny(waitServiceTask, Task.Delay(WAIT_DO_SERVICE_TIMEOUT)).Result;
             if (winTask != waitServiceTask)
             {
+                waitServiceCancellation.Cancel();
                 _Logger.Error($"Timeout after {WAIT_DO_SERVICE_TIMEOUT.Seconds} seconds waiting for RalveZa service launch");
                 throw new InvalidOperationException($"Timeout after {WAIT_DO_SERVICE_TIMEOUT.Seconds} seconds waiting for RalveZa service launch");
             }
@@ -161,9 +163,9 @@ namespace RalveZa.UI
                     ToastNotification windowsToast = GetToast(toast);
                     ToastNotificationManager.CreateToastNotifier().Show(windowsToast);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-
+                    _Logger.Error($"Unable to show toast {toast.FriendlyName}", e);
                 }
             }
             return true;

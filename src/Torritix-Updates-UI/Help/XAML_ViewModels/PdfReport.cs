@@ -23,7 +23,7 @@ namespace MelnoVio.ViewModels.Help
 
         private const int PPI = 72;
 
-        private const int DPI = 150;
+        private const int DPI = 96;
 
         public C1PdfDocument Document { get; private set; }
 
@@ -97,13 +97,14 @@ namespace MelnoVio.ViewModels.Help
         {
             _pagesElementsCount = 0;
             _pageContentHeight.Clear();
+            Document.Pages.Clear();
 
             Draw(elementsTree);
         }
 
         protected virtual void Draw(FrameworkElement element)
         {
-            if (ToPoints(element.ActualHeight) <= _pageContentRect.Height)
+            if (ToPoints(element.ActualHeight) <= _pageContentRect.Height || VisualTreeHelper.GetChildrenCount(element) == 0)
             {
                 if (Document.Pages.Count == 0 || _pageContentRect.Height - _pageContentHeight[Document.Pages.Count - 1] <= ToPoints(element.ActualHeight))
                 {
@@ -112,6 +113,7 @@ namespace MelnoVio.ViewModels.Help
                 }
 
                 var pageIndex = Document.CurrentPage;
+                var isNewPage = _pageContentHeight[pageIndex] == 0;
                 _pagesElementsCount++;
 
                 Size strSize = default(Size);
@@ -123,7 +125,7 @@ namespace MelnoVio.ViewModels.Help
                 };
                 Array.ForEach(new[] { _title, _model, _tag }, s =>
                 {
-                    if (!string.IsNullOrWhiteSpace(s))
+                    if (isNewPage && !string.IsNullOrWhiteSpace(s))
                     {
                         strSize = Document.MeasureString(s, strFont);
                         Document.DrawString(s, strFont, Colors.Black, GetAvailableRect(pageIndex), strFormat);
@@ -134,7 +136,7 @@ namespace MelnoVio.ViewModels.Help
                 var rect = GetAvailableRect(pageIndex);
 
                 var stretch = Stretch.None;
-                if (element.ActualWidth > rect.Width || element.ActualHeight > rect.Height)
+                if (ToPoints(element.ActualWidth) > rect.Width || ToPoints(element.ActualHeight) > rect.Height)
                 {
                     stretch = Stretch.Uniform;
                 }

@@ -61,7 +61,8 @@ namespace RalveZa.UI {
 
                     app.Run();
                 }
-            } catch {
+            } catch (Exception e) {
+                _Logger.Error("Unable to run the application", e);
                 Current?.Shutdown();
             }
         }
