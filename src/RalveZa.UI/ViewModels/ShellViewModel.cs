@@ -302,6 +302,7 @@ namespace RalveZa.UI.ViewModels
                 }
                 catch (Exception e)
                 {
+                    _Logger.Error("Unable to show the onboarding view on first launch", e);
                 }
 
                 return _onboardingView;
@@ -613,6 +614,14 @@ namespace RalveZa.UI.ViewModels
 
             ServiceHelper.MonitorServiceStop("RalveZa", ServiceStopEventHandler);
 
+            _mainGrid = (this.GetView() as Window)?.FindName("MainGrid") as Grid; 
+            _onBoarding = (this.GetView() as Window)?.FindName("OnboardingView") as ContentControl;
+            if(UpdateAvailableVisibility)
+            {
+                _mainGrid.IsEnabled = false;
+                _onBoarding.IsEnabled = false;
+            }
+
             var app = Application.Current as App;
             // If onboarding view is visible, skip other launch scenario
             if (OnboardingView == null)
@@ -710,14 +719,6 @@ namespace RalveZa.UI.ViewModels
                 _Logger.Info("OnBoarding view is shown by Proximity Sensor enabled and on boarding not complete toast");
             }
 
-            _mainGrid = (this.GetView() as Window)?.FindName("MainGrid") as Grid; 
-            _onBoarding = (this.GetView() as Window)?.FindName("OnboardingView") as ContentControl;
-            if(UpdateAvailableVisibility)
-            {
-                _mainGrid.IsEnabled = false;
-                _onBoarding.IsEnabled = false;
-            }
-
             if(OnboardingView != null)
             {
                 Window win;
@@ -757,6 +758,7 @@ namespace RalveZa.UI.ViewModels
         protected override void OnDeactivate(bool close)
         {
             _eventAggregator.Unsubscribe(this);
+            base.OnDeactivate(close);
         }
         private void ServiceStopEventHandler()
         {
@@ -769,6 +771,7 @@ namespace RalveZa.UI.ViewModels
         private void CloseApp()
         {
             SystemEvents.DisplaySettingsChanged -= new EventHandler(SystemEventsOnDisplaySettingsChanged);
+            SystemEvents.UserPreferenceChanged -= SystemEvents_UserPreferenceChanged;
             SplashSingleton.Instance?.Splash?.Close(new TimeSpan(0));
             Application.Current.MainWindow?.Close();
             _Logger.Info("######################Application Closed Normally##########################");

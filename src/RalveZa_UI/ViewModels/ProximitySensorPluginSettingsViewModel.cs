@@ -20,6 +20,7 @@ namespace RalveZa.UI.ViewModels
         private bool _enableSensorWithExtMonitor;
         private bool _enableSensorWithCameraBasedDetection;
         private int _lockTimer = 1;
+        private System.Threading.Tasks.Task _lastChange = System.Threading.Tasks.Task.CompletedTask;
 
         public ProximitySensorPluginSettingsViewModel(IWindowManager windowManager, IEventAggregator eventAggregator, IPluginService pluginService) : base(windowManager, eventAggregator, pluginService)
         {
@@ -139,7 +140,8 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _isEnabled = value;
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
@@ -147,7 +149,6 @@ namespace RalveZa.UI.ViewModels
                         return;
                     }
                     _eventAggregator.PublishOnUIThread("StartWaitGeneric");
-                    _isEnabled = value;
                     Plugin.IsEnabled = value;
                     SetCvfStickyBannerOn();
                     SetNonCvfStickyBannerOn();
@@ -190,7 +191,8 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _walkAwayLock = value;
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
@@ -199,7 +201,6 @@ namespace RalveZa.UI.ViewModels
                     }
                     _eventAggregator.PublishOnUIThread("StartWaitGeneric");
                     Plugin.WalkAwayLock = value;
-                    _walkAwayLock = value;
                     _eventAggregator.PublishOnUIThread("StopWait");
                     HandleProximityFailure();
                     base.NotifyOfPropertyChange(() => WalkAwayLock);
@@ -291,7 +292,8 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _wakeOnApproach = value;
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
@@ -300,7 +302,6 @@ namespace RalveZa.UI.ViewModels
                     }
                     _eventAggregator.PublishOnUIThread("StartWaitGeneric");
                     Plugin.WakeOnApproach = value;
-                    _wakeOnApproach = value;
                     _eventAggregator.PublishOnUIThread("StopWait");
                     HandleProximityFailure();
                     base.NotifyOfPropertyChange(() => WakeOnApproach);
@@ -337,7 +338,7 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
@@ -425,7 +426,7 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
@@ -466,7 +467,7 @@ namespace RalveZa.UI.ViewModels
             }
             set
             {
-                System.Threading.Tasks.Task.Run(() =>
+                _lastChange = _lastChange.ContinueWith(t =>
                 {
                     if (Plugin == null)
                     {
