@@ -1,5 +1,5 @@
 // Stand-in for Caliburn.Micro (Message.Attach actions), written from RalveZa.UI's views and view models.
-// The XAML-only classes (Message, View) live in Caliburn.Micro.Xaml, which the same XAML namespace maps, so that C# files
+// The XAML-only classes (Message, View, Bind) live in Caliburn.Micro.Xaml, which the same XAML namespace maps, so that C# files
 // importing Caliburn.Micro next to the service contract (which has its own Message) see one Message only.
 using System.Windows.Markup;
 

@@ -1,5 +1,5 @@
-// Stand-in for Caliburn.Micro (ViewLocator, ViewModelBinder and its button-name convention, View.Model), written from
-// RalveZa.UI's callers and views.
+// Stand-in for Caliburn.Micro (ViewLocator, ViewModelBinder and its button-name convention, View.Model,
+// Bind.ModelWithoutContext), written from RalveZa.UI's callers and views.
 namespace Caliburn.Micro
 {
     using System;
