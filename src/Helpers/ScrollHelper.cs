@@ -131,13 +131,13 @@ namespace RalveZa.UI.Helpers
             if (GetScrollRedirectTo((DependencyObject)s) is UIElement redirectTarget)
             {
                 args.Handled = true;
-                var e2 = new System.Windows.Input.MouseWheelEventArgs(
+                var redirectedArgs = new System.Windows.Input.MouseWheelEventArgs(
                     args.MouseDevice, args.Timestamp, args.Delta)
                 {
                     RoutedEvent = UIElement.MouseWheelEvent,
                     Source = s
                 };
-                redirectTarget.RaiseEvent(e2);
+                redirectTarget.RaiseEvent(redirectedArgs);
             }
         }
     }

@@ -25,15 +25,15 @@ namespace RalveZa.UI.Helpers
             for (int i = 0; i < statusItem.Count; i++)
             {
                 var name = statusItem[i].Name;
-                var item = name.Invariant;
-                var prefix = item[2];
+                var segments = name.Invariant;
+                var prefix = segments[2];
             }
 
             foreach (var url in BaseCoreService.TheDoSettings.GetItemList("IRalveZaConfiguration.StickyBanners.*.URL"))
             {
                 var name = url.Name;
-                var item = name.Invariant;
-                var prefix = item[2];
+                var segments = name.Invariant;
+                var prefix = segments[2];
                 if (!string.IsNullOrEmpty(prefix))
                 {
                     _UrlMap[prefix] = url.Value.Invariant.ToString();
@@ -43,8 +43,8 @@ namespace RalveZa.UI.Helpers
             foreach (var item in BaseCoreService.TheDoSettings.GetItemList("IRalveZaConfiguration.StickyBanners.*.Duration"))
             {
                 var name = item.Name;
-                var dv = name.Invariant;
-                var prefix = dv[2];
+                var segments = name.Invariant;
+                var prefix = segments[2];
                 if (!string.IsNullOrEmpty(prefix))
                 {
 

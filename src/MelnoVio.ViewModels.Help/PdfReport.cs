@@ -171,11 +171,11 @@ namespace MelnoVio.ViewModels.Help
                 drawingContext.DrawText(format, new Point(0, 0));
             }
 
-            var bmp2 = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, 96, 96, PixelFormats.Default);
-            bmp2.Render(drawVisual);
+            var textBitmap = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, 96, 96, PixelFormats.Default);
+            textBitmap.Render(drawVisual);
 
             BitmapEncoder encoder = new PngBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(bmp2));
+            encoder.Frames.Add(BitmapFrame.Create(textBitmap));
             var image = new BitmapImage();
             WriteableBitmap bitmap;
             using (var memoryStream = new MemoryStream())
