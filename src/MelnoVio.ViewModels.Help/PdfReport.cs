@@ -43,13 +43,12 @@ namespace MelnoVio.ViewModels.Help
             _model = model;
             _tag = tag;
 
-            var document = new C1PdfDocument(PaperKind.Tabloid, isLandscape)
+            Document = new C1PdfDocument(PaperKind.Tabloid, isLandscape)
             {
                 Compression = CompressionLevel.NoCompression,
                 ImageQuality = ImageQuality.High
             };
 
-            Document = document;
             Document.Clear();
             Document.Pages.Clear();
 
