@@ -162,7 +162,7 @@ namespace MelnoVio.ViewModels.Help
                 new Typeface(new FontFamily("Microsoft JhengHei UI"), System.Windows.FontStyles.Normal, System.Windows.FontWeights.Normal, System.Windows.FontStretches.Normal),
                 20, Brushes.Black, 1);
 
-            var bmp = new RenderTargetBitmap((int)format.Width, (int)format.Height, 96, 96, PixelFormats.Default);
+            var bmp = new RenderTargetBitmap((int)format.Width, (int)format.Height, DPI, DPI, PixelFormats.Default);
 
             var drawVisual = new DrawingVisual();
             using (var drawingContext = drawVisual.RenderOpen())
@@ -170,7 +170,7 @@ namespace MelnoVio.ViewModels.Help
                 drawingContext.DrawText(format, new Point(0, 0));
             }
 
-            var textBitmap = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, 96, 96, PixelFormats.Default);
+            var textBitmap = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, DPI, DPI, PixelFormats.Default);
             textBitmap.Render(drawVisual);
 
             BitmapEncoder encoder = new PngBitmapEncoder();
@@ -202,7 +202,7 @@ namespace MelnoVio.ViewModels.Help
                   new Rect(new Point(0, 0), new Point(content.ActualWidth, content.ActualHeight)));
             }
 
-            var bmp = new RenderTargetBitmap((int)content.ActualWidth, (int)content.ActualHeight, 96, 96, PixelFormats.Default);
+            var bmp = new RenderTargetBitmap((int)content.ActualWidth, (int)content.ActualHeight, DPI, DPI, PixelFormats.Default);
             bmp.Render(visual);
             System.Windows.Media.Imaging.BitmapEncoder encoderpng = new System.Windows.Media.Imaging.PngBitmapEncoder();
             encoderpng.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bmp));
