@@ -52,7 +52,7 @@ namespace MelnoVio.ViewModels.Help
             Document.Clear();
             Document.Pages.Clear();
 
-            _pageContentRect = new Rect(ToPoints(MarginTop), ToPoints(MarginLeft), Document.PageSize.Width - ToPoints(MarginTop * 2), Document.PageSize.Height - ToPoints(MarginLeft * 2));
+            _pageContentRect = new Rect(ToPoints(MarginLeft), ToPoints(MarginTop), Document.PageSize.Width - ToPoints(MarginLeft * 2), Document.PageSize.Height - ToPoints(MarginTop * 2));
             _pageContentHeight = new List<double>();
         }
 
