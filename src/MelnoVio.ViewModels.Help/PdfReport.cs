@@ -43,17 +43,16 @@ namespace MelnoVio.ViewModels.Help
             _model = model;
             _tag = tag;
 
-            var document = new C1PdfDocument(PaperKind.Tabloid, isLandscape)
+            Document = new C1PdfDocument(PaperKind.Tabloid, isLandscape)
             {
                 Compression = CompressionLevel.NoCompression,
                 ImageQuality = ImageQuality.High
             };
 
-            Document = document;
             Document.Clear();
             Document.Pages.Clear();
 
-            _pageContentRect = new Rect(ToPoints(MarginTop), ToPoints(MarginLeft), Document.PageSize.Width - ToPoints(MarginTop * 2), Document.PageSize.Height - ToPoints(MarginLeft * 2));
+            _pageContentRect = new Rect(ToPoints(MarginLeft), ToPoints(MarginTop), Document.PageSize.Width - ToPoints(MarginLeft * 2), Document.PageSize.Height - ToPoints(MarginTop * 2));
             _pageContentHeight = new List<double>();
         }
 
@@ -163,7 +162,7 @@ namespace MelnoVio.ViewModels.Help
                 new Typeface(new FontFamily("Microsoft JhengHei UI"), System.Windows.FontStyles.Normal, System.Windows.FontWeights.Normal, System.Windows.FontStretches.Normal),
                 20, Brushes.Black, 1);
 
-            var bmp = new RenderTargetBitmap((int)format.Width, (int)format.Height, 96, 96, PixelFormats.Default);
+            var bmp = new RenderTargetBitmap((int)format.Width, (int)format.Height, DPI, DPI, PixelFormats.Default);
 
             var drawVisual = new DrawingVisual();
             using (var drawingContext = drawVisual.RenderOpen())
@@ -171,11 +170,11 @@ namespace MelnoVio.ViewModels.Help
                 drawingContext.DrawText(format, new Point(0, 0));
             }
 
-            var bmp2 = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, 96, 96, PixelFormats.Default);
-            bmp2.Render(drawVisual);
+            var textBitmap = new RenderTargetBitmap(bmp.PixelWidth, bmp.PixelHeight, DPI, DPI, PixelFormats.Default);
+            textBitmap.Render(drawVisual);
 
             BitmapEncoder encoder = new PngBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(bmp2));
+            encoder.Frames.Add(BitmapFrame.Create(textBitmap));
             var image = new BitmapImage();
             WriteableBitmap bitmap;
             using (var memoryStream = new MemoryStream())
@@ -203,7 +202,7 @@ namespace MelnoVio.ViewModels.Help
                   new Rect(new Point(0, 0), new Point(content.ActualWidth, content.ActualHeight)));
             }
 
-            var bmp = new RenderTargetBitmap((int)content.ActualWidth, (int)content.ActualHeight, 96, 96, PixelFormats.Default);
+            var bmp = new RenderTargetBitmap((int)content.ActualWidth, (int)content.ActualHeight, DPI, DPI, PixelFormats.Default);
             bmp.Render(visual);
             System.Windows.Media.Imaging.BitmapEncoder encoderpng = new System.Windows.Media.Imaging.PngBitmapEncoder();
             encoderpng.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bmp));
