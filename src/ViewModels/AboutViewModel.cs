@@ -56,7 +56,7 @@ namespace RalveZa.UI.ViewModels
             IoC.Get<IActiveItemNavigationService>()?.GoBack();
         }
 
-        public void DisplayThridPartyLic(object sender, EventArgs e)
+        public void DisplayThirdPartyLic(object sender, EventArgs e)
         {
             _Logger.Info("AboutVM ThirdParty Lic button clicked");
             IoC.Get<IActiveItemNavigationService>()?.NavigateTo(typeof(AboutThirdPartyLicenseViewModel), false);

@@ -23,7 +23,7 @@ namespace RalveZa.UI.ViewModels
         private static readonly int ApplicationListStatusColumnDefaultSize = 127;
         private static readonly int ApplicationListEditColumnDefaultSize = 155;
         private static readonly int ApplicationListDynamicSizeForScoreAvailable = 40;
-        private static readonly int ApplicationListStatusTextSizeOOffset = 10;
+        private static readonly int ApplicationListStatusTextSizeOffset = 10;
         private int _applicationListStatusColumnSize = ApplicationListStatusColumnDefaultSize;
         private int _applicationListEditColumnSize = ApplicationListEditColumnDefaultSize;
         private bool _firstDisabled;
@@ -67,7 +67,7 @@ namespace RalveZa.UI.ViewModels
 
         public int ApplicationListStatusTextSize
         {
-            get => ApplicationListStatusColumnSize - ApplicationListStatusTextSizeOOffset;
+            get => ApplicationListStatusColumnSize - ApplicationListStatusTextSizeOffset;
         }
 
         public override void Refresh()

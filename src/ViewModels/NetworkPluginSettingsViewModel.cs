@@ -22,7 +22,7 @@ namespace RalveZa.UI.ViewModels
 
         private bool _conferenceBandwidthEnabled;
         private bool _automaticNetworkSwitchingEnabled;
-        private bool _addtionalNetworkShowed;
+        private bool _additionalNetworkShowed;
         private bool _optimizeNetworkTrafficEnabled;
 
         public ObservableCollection<NetworkSwitchModel> ScoredNetworks
@@ -93,10 +93,10 @@ namespace RalveZa.UI.ViewModels
             get { return IsEnabled && !AutomaticNetworkSwitchingLocked; }
         }
 
-        public bool AddtionalNetworkShowed
+        public bool AdditionalNetworkShowed
         {
-            get { return _addtionalNetworkShowed; }
-            set => this.SetProperty(ref _addtionalNetworkShowed, value, nameof(AddtionalNetworkShowed));
+            get { return _additionalNetworkShowed; }
+            set => this.SetProperty(ref _additionalNetworkShowed, value, nameof(AdditionalNetworkShowed));
         }
 
         public bool AutomaticNetworkSwitchingLocked
@@ -364,7 +364,7 @@ namespace RalveZa.UI.ViewModels
 
         public void ShowAdditional_Click(object sender, EventArgs e)
         {
-            AddtionalNetworkShowed= !AddtionalNetworkShowed;
+            AdditionalNetworkShowed= !AdditionalNetworkShowed;
         }
 
         public void ShowAdditional_MouseEnter(object sender, EventArgs e)

@@ -80,7 +80,7 @@ namespace RalveZa.UI.ViewModels
             }
         }
 
-        private bool CheckAvailableCatergory(string categoryId)
+        private bool CheckAvailableCategory(string categoryId)
         {
             foreach(var keypair in _Feeds)
             {
@@ -97,22 +97,22 @@ namespace RalveZa.UI.ViewModels
 
         public bool IsProximityFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_ProximitySensor"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_ProximitySensor"); }
         }
 
         public bool IsAudioFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Audio"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Audio"); }
         }
 
         public bool IsPowerFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Power"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Power"); }
         }
 
         public bool IsAppFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Applications"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Applications"); }
         }
 
         public void PerfFeed_Filter_App_Click(object sender, EventArgs e)

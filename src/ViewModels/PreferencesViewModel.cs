@@ -161,7 +161,7 @@ namespace RalveZa.UI.ViewModels
             _Logger.Info("Preferences Global Notifications Enabled");
         }
 
-        public void PreferencessGlobalNotificationsEnabledUnchecked(object sender, EventArgs e)
+        public void PreferencesGlobalNotificationsEnabledUnchecked(object sender, EventArgs e)
         {
             _Logger.Info("Preferences Global Notifications Disabled");
         }

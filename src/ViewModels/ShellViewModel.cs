@@ -764,7 +764,7 @@ namespace RalveZa.UI.ViewModels
         {
             lock (_handleServiceStopLocker)
             {
-                DisplayUiSericeNotRunningOverlay();
+                DisplayUiServiceNotRunningOverlay();
             }
         }
 
@@ -938,7 +938,7 @@ namespace RalveZa.UI.ViewModels
                 }
                 else
                 {
-                    DisplayUiSericeNotRunningOverlay();
+                    DisplayUiServiceNotRunningOverlay();
                 }
             }
             else
@@ -1030,7 +1030,7 @@ namespace RalveZa.UI.ViewModels
             DoUiOverlayStrWidth = 448;
         }
 
-        public void DisplayUiSericeNotRunningOverlay()
+        public void DisplayUiServiceNotRunningOverlay()
         {
             DoUiRunningMode = UiRunningMode.ServiceNotRunning;
             DoUiOverlayErrString = Resources.Message_ServiceNotRunning_DO;
