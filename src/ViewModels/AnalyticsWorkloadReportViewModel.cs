@@ -240,7 +240,7 @@ namespace RalveZa.UI.ViewModels
         public void TopPanel_DataPointChanged(ChartPanelObject topPanel, double leftOffset, double rightOffset)
         {
             // Clear any previous transform
-            var translt = new TranslateTransform(0.0, 0.0);
+            var transform = new TranslateTransform(0.0, 0.0);
             if (!double.IsNaN(topPanel.DataPoint.X) && double.IsNaN(topPanel.DataPoint.Y))
             {
                 if (VisualTreeHelper.GetParent(topPanel) is ChartPanel panel)
@@ -250,19 +250,19 @@ namespace RalveZa.UI.ViewModels
                     double halfWidth = topPanel.ActualWidth / 2;
                     if (point.X < halfWidth)
                     {
-                        translt = new TranslateTransform(halfWidth - leftOffset - point.X, 0.0);
+                        transform = new TranslateTransform(halfWidth - leftOffset - point.X, 0.0);
                     }
                     else
                     {
                         double right = point.X + halfWidth - rightOffset;
                         if (right > panel.ActualWidth)
                         {
-                            translt = new TranslateTransform(panel.ActualWidth - right, 0.0);
+                            transform = new TranslateTransform(panel.ActualWidth - right, 0.0);
                         }
                     }
                 }
             }
-            topPanel.RenderTransform = translt;
+            topPanel.RenderTransform = transform;
         }
 
         public void ToolTip_Opening(TextBlock textBlock)
@@ -435,7 +435,7 @@ namespace RalveZa.UI.ViewModels
             _eventAggregator.PublishOnUIThread("StopWait");
         }
 
-        private AnalyticsWorkloadModel CreateWorkloadModel(double minTime, double maxtime, Workload workload, int topN = 5)
+        private AnalyticsWorkloadModel CreateWorkloadModel(double minTime, double maxTime, Workload workload, int topN = 5)
         {
             AnalyticsWorkloadModel model = null;
             switch (workload.Type)
@@ -585,9 +585,9 @@ namespace RalveZa.UI.ViewModels
                         {
                             ws.XYPoints.Add(minTime, 0);
                         }
-                        if (!ws.XYPoints.ContainsKey(maxtime))
+                        if (!ws.XYPoints.ContainsKey(maxTime))
                         {
-                            ws.XYPoints.Add(maxtime, 0);
+                            ws.XYPoints.Add(maxTime, 0);
                         }
                         ws.XYProcesses = new SortedDictionary<double, IEnumerable<string>>(
                             series.TopProcesses.ToDictionary(x => x.Time, x => x.Processes.AsEnumerable()));

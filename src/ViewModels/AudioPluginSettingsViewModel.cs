@@ -35,18 +35,18 @@ namespace RalveZa.UI.ViewModels
 
         private void PrepareA11yForEnvironmentButtons()
         {
-            StringBuilder quiteRoomSb = new StringBuilder();
-            quiteRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom);
-            quiteRoomSb.Append(", ");
-            quiteRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc1);
-            quiteRoomSb.Append(". ");
-            quiteRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc2);
-            quiteRoomSb.Append(". ");
-            quiteRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc3);
-            quiteRoomSb.Append(". ");
-            quiteRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc4);
-            quiteRoomSb.Append(". ");
-            _view.quiet_room_btn.SetValue(AutomationProperties.NameProperty, quiteRoomSb.ToString());
+            StringBuilder quietRoomSb = new StringBuilder();
+            quietRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom);
+            quietRoomSb.Append(", ");
+            quietRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc1);
+            quietRoomSb.Append(". ");
+            quietRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc2);
+            quietRoomSb.Append(". ");
+            quietRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc3);
+            quietRoomSb.Append(". ");
+            quietRoomSb.Append(Resources.Audio_Setting_Selection_QuietRoom_Desc4);
+            quietRoomSb.Append(". ");
+            _view.quiet_room_btn.SetValue(AutomationProperties.NameProperty, quietRoomSb.ToString());
 
             StringBuilder noisyOfficeSb = new StringBuilder();
             noisyOfficeSb.Append(Resources.Audio_Setting_Selection_NoisyOffice);

@@ -387,15 +387,15 @@ namespace RalveZa.UI.ViewModels
                     return;
                 }
 
-                KeyEventArgs pKargs = (KeyEventArgs)e;
-                if (Key.Down == pKargs.Key)
+                KeyEventArgs keyEvent = (KeyEventArgs)e;
+                if (Key.Down == keyEvent.Key)
                 {
                     if (++focusedIndex >= pPanel.Children.Count)
                     {
                         focusedIndex = 0;
                     }
                 }
-                else if (Key.Up == pKargs.Key)
+                else if (Key.Up == keyEvent.Key)
                 {
                     if (--focusedIndex < 0)
                     {
