@@ -183,8 +183,8 @@ namespace RalveZa.UI.ViewModels
                 {
                     return;
                 }
-                var retVal1 = AppPerformanceService.SetPriorityByName(PerformanceApps[min].Name, max + 1);
-                if (retVal1 && AppPerformanceService.SetPriorityByName(PerformanceApps[max].Name, min + 1))
+                var firstPrioritySet = AppPerformanceService.SetPriorityByName(PerformanceApps[min].Name, max + 1);
+                if (firstPrioritySet && AppPerformanceService.SetPriorityByName(PerformanceApps[max].Name, min + 1))
                 {
                     _performanceApps = AppPerformanceService.GetPerformanceApps();
                     NotifyOfPropertyChange(() => PerformanceApps);

@@ -433,22 +433,22 @@ namespace RalveZa.UI.ViewModels
 
         private void DragManagerProcessDrop(object sender, ProcessDropEventArgs<NetworkTrafficModel> e)
         {
-            int OldIndex = Math.Max(e.OldIndex, e.NewIndex);
-            int NewIndex = Math.Min(e.OldIndex, e.NewIndex);
+            int maxIndex = Math.Max(e.OldIndex, e.NewIndex);
+            int minIndex = Math.Min(e.OldIndex, e.NewIndex);
 
-            if (NewIndex < 0)
+            if (minIndex < 0)
             {
-                e.ItemsSource.Insert(OldIndex, e.DataItem);
+                e.ItemsSource.Insert(maxIndex, e.DataItem);
             }
             else
             {
-                if (e.ItemsSource[NewIndex] == null || e.ItemsSource[OldIndex] == null)
+                if (e.ItemsSource[minIndex] == null || e.ItemsSource[maxIndex] == null)
                 {
                     return;
                 }
 
-                e.ItemsSource.Move(NewIndex, OldIndex);
-                e.ItemsSource.Move(OldIndex - 1, NewIndex);
+                e.ItemsSource.Move(minIndex, maxIndex);
+                e.ItemsSource.Move(maxIndex - 1, minIndex);
 
                 // Build a new list ot the network traffic priority
                 List<TrafficType> networkPriorityList = new List<TrafficType>();

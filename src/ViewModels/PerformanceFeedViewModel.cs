@@ -16,11 +16,11 @@ namespace RalveZa.UI.ViewModels
     public class PerformanceFeedViewModel : BaseViewModel, INotifyPropertyChanged
     {
 
-        private IPerformanceFeedReader _PerformanceFeedFeedHelper;
+        private IPerformanceFeedReader _PerformanceFeedReader;
 
         private static readonly ILog _Logger = LogManager.GetLogger(typeof(PerformanceFeedViewModel));
         private Dictionary<DateTime, List<PerformanceFeedModel>> _Feeds;
-        private string Path_to_Log_Folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
+        private string _PerformanceFeedLogPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
 
         public bool IsAudioFilterEnabled { get; set; } = true;
         public bool IsProximityFilterEnabled { get; set; } = true;
@@ -56,10 +56,10 @@ namespace RalveZa.UI.ViewModels
         {
             base.OnActivate();
             _Logger.Info("OnActivate");
-            _PerformanceFeedFeedHelper = new PerformanceFeedReader(Path_to_Log_Folder);
+            _PerformanceFeedReader = new PerformanceFeedReader(_PerformanceFeedLogPath);
             try
             {
-                _Feeds = _PerformanceFeedFeedHelper.ReadAggregatedByDate();
+                _Feeds = _PerformanceFeedReader.ReadAggregatedByDate();
             }
             catch (Exception ex)
             {
