@@ -169,8 +169,7 @@ namespace RalveZa.UI.ViewModels
                     model.LastReport = DateTime.MaxValue;
 
                     var endTime = model.StartTime.AddHours(model.DurationHours);
-                    var timeLeft = (int)((endTime - DateTime.Now).TotalSeconds);
-                    model.RemainingSeconds = timeLeft;
+                    model.RemainingSeconds = (int)((endTime - DateTime.Now).TotalSeconds);
 
                     model.RunningProgressPercent = GetRunningProgressPercent(model);
 

@@ -300,7 +300,7 @@ namespace RalveZa.UI.ViewModels
             var pdfReport = new PdfReport(false, appName, _sysInfo.SystemName, _sysInfo.ServiceTag);
             pdfReport.GenerateReport(elementTree);
 
-            string name = new string((description).Where(c => !Char.IsWhiteSpace(c)).ToArray());
+            string name = new string(description.Where(c => !Char.IsWhiteSpace(c)).ToArray());
             string location = Windows.Storage.ApplicationData.Current.LocalSettings.Values["SaveAsDirectory"]
                 as string;
             if (string.IsNullOrWhiteSpace(location))

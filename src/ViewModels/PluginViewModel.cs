@@ -121,7 +121,7 @@ namespace RalveZa.UI.ViewModels
             }
 
             _eventAggregator.PublishOnUIThread("StartWaitGeneric");
-            await Task.Run(new System.Func<bool>(() => { return IsEnabled = !IsEnabled; }));
+            await Task.Run(() => { return IsEnabled = !IsEnabled; });
             _eventAggregator.PublishOnUIThread("StopWait");
         }
 

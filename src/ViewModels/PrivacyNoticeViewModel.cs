@@ -76,7 +76,6 @@ namespace RalveZa.UI.ViewModels {
         public void Continue() {
             _Logger.Info($"Continue clicked Telemetry Optin : {_optInSelected}");
             TelemetryService.TrySendConfigPolicy();
-            var app = Application.Current;
             try {
                 App.LocalSettings.Values["PrivacyConsentGiven"] = "true";
             } catch (Exception) {

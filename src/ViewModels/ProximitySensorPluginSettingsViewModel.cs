@@ -79,7 +79,7 @@ namespace RalveZa.UI.ViewModels
             _Logger.Info("Refreshing Proximity Settings");
             try
             {
-                _isEnabled = _isEnabled = Plugin.IsEnabled;
+                _isEnabled = Plugin.IsEnabled;
                 _walkAwayLock = Plugin.WalkAwayLock;
                 _wakeOnApproach = Plugin.WakeOnApproach;
                 _lockTimer = ConvertPluginToViewValues(Plugin.LockTimer);
