@@ -22,7 +22,7 @@ namespace RalveZa.UI.ViewModels
 
         private bool _conferenceBandwidthEnabled;
         private bool _automaticNetworkSwitchingEnabled;
-        private bool _addtionalNetworkShowed;
+        private bool _additionalNetworkShowed;
         private bool _optimizeNetworkTrafficEnabled;
 
         public ObservableCollection<NetworkSwitchModel> ScoredNetworks
@@ -93,10 +93,10 @@ namespace RalveZa.UI.ViewModels
             get { return IsEnabled && !AutomaticNetworkSwitchingLocked; }
         }
 
-        public bool AddtionalNetworkShowed
+        public bool AdditionalNetworkShowed
         {
-            get { return _addtionalNetworkShowed; }
-            set => this.SetProperty(ref _addtionalNetworkShowed, value, nameof(AddtionalNetworkShowed));
+            get { return _additionalNetworkShowed; }
+            set => this.SetProperty(ref _additionalNetworkShowed, value, nameof(AdditionalNetworkShowed));
         }
 
         public bool AutomaticNetworkSwitchingLocked
@@ -364,7 +364,7 @@ namespace RalveZa.UI.ViewModels
 
         public void ShowAdditional_Click(object sender, EventArgs e)
         {
-            AddtionalNetworkShowed= !AddtionalNetworkShowed;
+            AdditionalNetworkShowed= !AdditionalNetworkShowed;
         }
 
         public void ShowAdditional_MouseEnter(object sender, EventArgs e)
@@ -433,22 +433,22 @@ namespace RalveZa.UI.ViewModels
 
         private void DragManagerProcessDrop(object sender, ProcessDropEventArgs<NetworkTrafficModel> e)
         {
-            int OldIndex = Math.Max(e.OldIndex, e.NewIndex);
-            int NewIndex = Math.Min(e.OldIndex, e.NewIndex);
+            int maxIndex = Math.Max(e.OldIndex, e.NewIndex);
+            int minIndex = Math.Min(e.OldIndex, e.NewIndex);
 
-            if (NewIndex < 0)
+            if (minIndex < 0)
             {
-                e.ItemsSource.Insert(OldIndex, e.DataItem);
+                e.ItemsSource.Insert(maxIndex, e.DataItem);
             }
             else
             {
-                if (e.ItemsSource[NewIndex] == null || e.ItemsSource[OldIndex] == null)
+                if (e.ItemsSource[minIndex] == null || e.ItemsSource[maxIndex] == null)
                 {
                     return;
                 }
 
-                e.ItemsSource.Move(NewIndex, OldIndex);
-                e.ItemsSource.Move(OldIndex - 1, NewIndex);
+                e.ItemsSource.Move(minIndex, maxIndex);
+                e.ItemsSource.Move(maxIndex - 1, minIndex);
 
                 // Build a new list ot the network traffic priority
                 List<TrafficType> networkPriorityList = new List<TrafficType>();

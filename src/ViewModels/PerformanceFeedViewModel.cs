@@ -16,11 +16,11 @@ namespace RalveZa.UI.ViewModels
     public class PerformanceFeedViewModel : BaseViewModel, INotifyPropertyChanged
     {
 
-        private IPerformanceFeedReader _PerformanceFeedFeedHelper;
+        private IPerformanceFeedReader _PerformanceFeedReader;
 
         private static readonly ILog _Logger = LogManager.GetLogger(typeof(PerformanceFeedViewModel));
         private Dictionary<DateTime, List<PerformanceFeedModel>> _Feeds;
-        private string Path_to_Log_Folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
+        private string _PerformanceFeedLogPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Torritix", "RalveZa", "PerformanceFeed.log");
 
         public bool IsAudioFilterEnabled { get; set; } = true;
         public bool IsProximityFilterEnabled { get; set; } = true;
@@ -56,10 +56,10 @@ namespace RalveZa.UI.ViewModels
         {
             base.OnActivate();
             _Logger.Info("OnActivate");
-            _PerformanceFeedFeedHelper = new PerformanceFeedReader(Path_to_Log_Folder);
+            _PerformanceFeedReader = new PerformanceFeedReader(_PerformanceFeedLogPath);
             try
             {
-                _Feeds = _PerformanceFeedFeedHelper.ReadAggregatedByDate();
+                _Feeds = _PerformanceFeedReader.ReadAggregatedByDate();
             }
             catch (Exception ex)
             {
@@ -80,7 +80,7 @@ namespace RalveZa.UI.ViewModels
             }
         }
 
-        private bool CheckAvailableCatergory(string categoryId)
+        private bool CheckAvailableCategory(string categoryId)
         {
             foreach(var keypair in _Feeds)
             {
@@ -97,22 +97,22 @@ namespace RalveZa.UI.ViewModels
 
         public bool IsProximityFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_ProximitySensor"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_ProximitySensor"); }
         }
 
         public bool IsAudioFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Audio"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Audio"); }
         }
 
         public bool IsPowerFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Power"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Power"); }
         }
 
         public bool IsAppFilterAvailable
         {
-            get { return CheckAvailableCatergory("PerfFeed_Feature_Title_Applications"); }
+            get { return CheckAvailableCategory("PerfFeed_Feature_Title_Applications"); }
         }
 
         public void PerfFeed_Filter_App_Click(object sender, EventArgs e)
