@@ -17,8 +17,8 @@ namespace RalveZa.UI.Converters
 
                 if (SystemParameters.HighContrast)
                 {
-                    System.Drawing.Color hc_hightlight_text = System.Drawing.SystemColors.HighlightText;
-                    return new SolidColorBrush(System.Windows.Media.Color.FromArgb(hc_hightlight_text.A, hc_hightlight_text.R, hc_hightlight_text.G, hc_hightlight_text.B));
+                    System.Drawing.Color highlightText = System.Drawing.SystemColors.HighlightText;
+                    return new SolidColorBrush(System.Windows.Media.Color.FromArgb(highlightText.A, highlightText.R, highlightText.G, highlightText.B));
                 }
                 else
                 {

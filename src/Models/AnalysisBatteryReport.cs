@@ -50,7 +50,7 @@ namespace RalveZa.UI.Models
             }
         }
         
-        public string AllyTotalHours => TokenHelper.ReplaceToken(Resources.ResourceManager.GetString("A11y_Analytics_Total_Hour", Resources.Culture), "{%value%}", HoursOnTotal?.ToString(Resources.Culture));
+        public string A11yTotalHours => TokenHelper.ReplaceToken(Resources.ResourceManager.GetString("A11y_Analytics_Total_Hour", Resources.Culture), "{%value%}", HoursOnTotal?.ToString(Resources.Culture));
 
         /// <summary>Gets or sets the pie battery data.</summary>
         /// <value>The pie battery data.</value>

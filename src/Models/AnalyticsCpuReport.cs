@@ -18,16 +18,16 @@ namespace RalveZa.UI.Models
         public int MinimumThreadCount { get; set; }
         public int MaximumThreadCount { get; set; }
         public double AverageThreadCount { get; set; }
-        private List<AnalyticsLogicalProcessorReport> _logicalProcessores;
-        public List<AnalyticsLogicalProcessorReport> LogicalProcessores
+        private List<AnalyticsLogicalProcessorReport> _logicalProcessors;
+        public List<AnalyticsLogicalProcessorReport> LogicalProcessors
         {
             get
             {
-                return _logicalProcessores;
+                return _logicalProcessors;
             }
             set
             {
-                 this.SetProperty(ref _logicalProcessores, value);
+                 this.SetProperty(ref _logicalProcessors, value);
             }
         }
 

@@ -285,7 +285,7 @@ namespace RalveZa.UI.Models
 
                 MaximumThreadCount = int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Max_ThreadCount", "0")),
                 AverageThreadCount = double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Average_ThreadCount", "0.0"), CultureInfo.InvariantCulture),
-                LogicalProcessores = new List<AnalyticsLogicalProcessorReport>(),
+                LogicalProcessors = new List<AnalyticsLogicalProcessorReport>(),
             };
 
             // find the max avg utilization
@@ -301,7 +301,7 @@ namespace RalveZa.UI.Models
                     AverageUtilizationPercentage = int.Parse(this._ddvSystemReportReader.GetValue(proc, "Avg_Utilization_Pct", "0")) / 100.0
                 };
 
-                cpuReport.LogicalProcessores.Add(item);
+                cpuReport.LogicalProcessors.Add(item);
 
                 if (item.AverageUtilizationPercentage > maxAvgUtilization)
                 {

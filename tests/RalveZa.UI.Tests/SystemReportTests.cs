@@ -29,7 +29,7 @@ namespace RalveZa.UI.Tests {
             Assert.Equal("NVMe 512", disk.MakeModel);
             Assert.Equal(2048, disk.BytesReadMB);
 
-            Assert.Equal(new[] { 0, 1 }, report.CpuReport.LogicalProcessores.Select(p => p.Index).ToArray());
+            Assert.Equal(new[] { 0, 1 }, report.CpuReport.LogicalProcessors.Select(p => p.Index).ToArray());
             Assert.Equal(2000.5, report.CpuReport.AverageThreadCount);
             Assert.Equal(0.07, report.CpuReport.CpuConsumption.Values.Single(t => t.Item2 > 0).Item2, 6);
             Assert.Equal(15.0, report.CpuReport.ProcessorQueueLength.Values.Single(t => t.Item2 > 1).Item2, 6);
