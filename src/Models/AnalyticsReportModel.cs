@@ -18,7 +18,7 @@ namespace RalveZa.UI.Models
             SystemDiagnostics = 2
         }
 
-        public ReportType type { get; set; }
+        public ReportType Type { get; set; }
         public string DisplayName { get; set; }
         public string Description { get; set; }
         public string ExecutionDescription { get; set; }

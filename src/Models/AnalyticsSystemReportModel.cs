@@ -290,7 +290,7 @@ namespace RalveZa.UI.Models
 
             // find the max avg utilization
             double maxAvgUtilization = -1;
-            int maxAvgTreeadCount = -1;
+            int maxAvgUtilizationIndex = -1;
 
             foreach (var proc in processors)
             {
@@ -306,7 +306,7 @@ namespace RalveZa.UI.Models
                 if (item.AverageUtilizationPercentage > maxAvgUtilization)
                 {
                     maxAvgUtilization = item.AverageUtilizationPercentage;
-                    maxAvgTreeadCount = item.Index;
+                    maxAvgUtilizationIndex = item.Index;
                 }
             }
 
@@ -383,7 +383,7 @@ namespace RalveZa.UI.Models
 
             // replace tokens
             description = TokenHelper.ReplaceToken(description, "{%highconsumptiontime%}", cpuReport.CpuConsumption[Range80_100].Item2.ToString("P0", CultureInfo.CurrentUICulture));
-            description = TokenHelper.ReplaceToken(description, "{%maxutilcore%}", (maxAvgTreeadCount + 1).ToString());
+            description = TokenHelper.ReplaceToken(description, "{%maxutilcore%}", (maxAvgUtilizationIndex + 1).ToString());
             description = TokenHelper.ReplaceToken(description, "{%maxavgutil%}", maxAvgUtilization.ToString("P0", CultureInfo.CurrentUICulture));
 
             cpuReport.Description = description;
@@ -405,7 +405,7 @@ namespace RalveZa.UI.Models
                 AveragePagingPerSecond = pagesPerSec
             };
 
-            string accessibilityLessThanThreeGB = Resources.ResourceManager.GetString("A11y_Analystics_GreaterThan_ThreeGB", Resources.Culture);
+            string accessibilityGreaterThanThreeGB = Resources.ResourceManager.GetString("A11y_Analystics_GreaterThan_ThreeGB", Resources.Culture);
 
             var memAvailableMappings = new Dictionary<string, List<string>>()
             {
@@ -427,7 +427,7 @@ namespace RalveZa.UI.Models
                     sum += double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, memAvailableValue, "0.0"), CultureInfo.InvariantCulture) / 100.0;
                 }
 
-                var memAvailableValueTuple = new Tuple<string, double>(memAvailableMapping.Key == "GT-3 GB" ? accessibilityLessThanThreeGB : memAvailableMapping.Key, sum);
+                var memAvailableValueTuple = new Tuple<string, double>(memAvailableMapping.Key == "GT-3 GB" ? accessibilityGreaterThanThreeGB : memAvailableMapping.Key, sum);
 
                 memReport.MemAvailable[memAvailableMapping.Key] = memAvailableValueTuple;
             }

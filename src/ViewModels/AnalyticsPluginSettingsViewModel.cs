@@ -55,7 +55,7 @@ namespace RalveZa.UI.ViewModels
         {
                 var workloadModel = new AnalyticsReportModel
                 {
-                    type = AnalyticsReportModel.ReportType.WorkloadAnalysis,
+                    Type = AnalyticsReportModel.ReportType.WorkloadAnalysis,
                     DisplayName = Strings.Resources.Analytics_WorkloadAnalysis_Title.ToUpper(),
                     Description = Strings.Resources.Analytics_WorkloadAnalysis_Description,
                     RunningDescription = Strings.Resources.Analytics_Running_Description,
@@ -66,7 +66,7 @@ namespace RalveZa.UI.ViewModels
 
                 var systemModel = new AnalyticsReportModel
                 {
-                    type = AnalyticsReportModel.ReportType.SystemAnalysis,
+                    Type = AnalyticsReportModel.ReportType.SystemAnalysis,
                     DisplayName = Strings.Resources.Analytics_SystemAnalysis_Title.ToUpper(),
                     Description = Strings.Resources.Analytics_SystemAnalysis_Description,
                     RunningDescription = Strings.Resources.Analytics_Running_Description,
@@ -77,7 +77,7 @@ namespace RalveZa.UI.ViewModels
 
                 var reliabilityModel = new AnalyticsReportModel
                 {
-                    type = AnalyticsReportModel.ReportType.SystemDiagnostics,
+                    Type = AnalyticsReportModel.ReportType.SystemDiagnostics,
                     DisplayName = Strings.Resources.Analytics_SystemDiagnostics.ToUpper(),
                     Description = Strings.Resources.Analytics_SystemDiagnostics_Description,
                     ExecutionDescription = Strings.Resources.Analytics_LaunchReport_Button,
@@ -93,7 +93,7 @@ namespace RalveZa.UI.ViewModels
 
             foreach (var model in AnalyticsReportModels)
             {
-                switch (model.type)
+                switch (model.Type)
                 {
                     case AnalyticsReportModel.ReportType.WorkloadAnalysis:
                         RefreshWorkloadAnalysis(model);
@@ -234,7 +234,7 @@ namespace RalveZa.UI.ViewModels
 
             SuggestionHelper.Schedule(SuggestionId.ReliabilityPromo);
 
-            switch (buttonModel.type)
+            switch (buttonModel.Type)
             {
                 case AnalyticsReportModel.ReportType.WorkloadAnalysis:
                     if (runReport == true)
@@ -277,7 +277,7 @@ namespace RalveZa.UI.ViewModels
         {
             var buttonModel = (sender as Button)?.DataContext as AnalyticsReportModel;
 
-            switch (buttonModel.type)
+            switch (buttonModel.Type)
             {
                 case AnalyticsReportModel.ReportType.WorkloadAnalysis:
                     {
