@@ -32,7 +32,7 @@ namespace RalveZa.UI.Models
                     SuggestionHelper.SetStatus(SuggestionId.AppPerformance, DisplayableElementStatus.Enabled);
                     SuggestionHelper.SetStatus(SuggestionId.AppPerformanceSelect, DisplayableElementStatus.Disabled);
                 }
-                else if (count < 5)
+                else if (count < AppPerformanceService.MaxNumberOfApps)
                 {
                     SuggestionHelper.SetStatus(SuggestionId.AppPerformance, DisplayableElementStatus.Disabled);
                     SuggestionHelper.SetStatus(SuggestionId.AppPerformanceSelect, DisplayableElementStatus.Enabled);
