@@ -327,7 +327,6 @@ namespace RalveZa.UI.Models
             string number70 = 70.ToString(CultureInfo.CurrentCulture);
             string percent75 = 0.75.ToString("P0", CultureInfo.CurrentCulture);
             string percent80 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
-            string percent8_100 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
             string percent100 = 1.0.ToString("P0", CultureInfo.CurrentCulture);
 
             string Range1_20 = number1 + "-" + percent20;
@@ -338,7 +337,7 @@ namespace RalveZa.UI.Models
             string Range40_60_percent = percent40 + "-" + percent60;
             string Range60_80 = number60 + "-" + percent80;
             string Range60_80_percent = percent60 + "-" + percent80;
-            string Range80_100 = percent8_100 + "-" + percent100;
+            string Range80_100 = percent80 + "-" + percent100;
             string Range80_100_percent = percent80 + "-" + percent100;
             string Range20_100 = number20 + "-" + percent100;
             string Range20_100_percent = percent20 + "-" + percent100;

@@ -7,8 +7,6 @@ using System.Windows.Media;
 
 namespace RalveZa.UI.UserControls
 {
-    using System.Windows;
-
     /// <summary>
     /// Interaction logic for DonutChart.xaml
     /// </summary>
@@ -47,7 +45,7 @@ namespace RalveZa.UI.UserControls
             "Data",
             typeof(ObservableCollection<DataSegment>),
             typeof(DonutChart),
-            new PropertyMetadata((ObservableCollection<DataSegment>)null, new PropertyChangedCallback(DataPropertyChangedCallback)));
+            new PropertyMetadata(null, new PropertyChangedCallback(DataPropertyChangedCallback)));
 
         private static void DataPropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
@@ -71,7 +69,7 @@ namespace RalveZa.UI.UserControls
             "CenterText",
             typeof(TextBlock),
             typeof(DonutChart),
-            new PropertyMetadata((TextBlock)null, new PropertyChangedCallback(CenterTextPropertyChangedCallback)));
+            new PropertyMetadata(null, new PropertyChangedCallback(CenterTextPropertyChangedCallback)));
 
         private static void CenterTextPropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
