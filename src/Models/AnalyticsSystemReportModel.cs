@@ -285,12 +285,12 @@ namespace RalveZa.UI.Models
 
                 MaximumThreadCount = int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Max_ThreadCount", "0")),
                 AverageThreadCount = double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Average_ThreadCount", "0.0"), CultureInfo.InvariantCulture),
-                LogicalProcessores = new List<AnalyticsLogicalProcessorReport>(),
+                LogicalProcessors = new List<AnalyticsLogicalProcessorReport>(),
             };
 
             // find the max avg utilization
             double maxAvgUtilization = -1;
-            int maxAvgTreeadCount = -1;
+            int maxAvgUtilizationIndex = -1;
 
             foreach (var proc in processors)
             {
@@ -301,58 +301,57 @@ namespace RalveZa.UI.Models
                     AverageUtilizationPercentage = int.Parse(this._ddvSystemReportReader.GetValue(proc, "Avg_Utilization_Pct", "0")) / 100.0
                 };
 
-                cpuReport.LogicalProcessores.Add(item);
+                cpuReport.LogicalProcessors.Add(item);
 
                 if (item.AverageUtilizationPercentage > maxAvgUtilization)
                 {
                     maxAvgUtilization = item.AverageUtilizationPercentage;
-                    maxAvgTreeadCount = item.Index;
+                    maxAvgUtilizationIndex = item.Index;
                 }
             }
 
             string curCpuPercentage = 0.00.ToString("P0", CultureInfo.CurrentCulture);
-            string String1 = 1.ToString(CultureInfo.CurrentCulture);
+            string number1 = 1.ToString(CultureInfo.CurrentCulture);
 
             string percent1 = 0.01.ToString("P0", CultureInfo.CurrentCulture);
-            string num1 = 20.ToString(CultureInfo.CurrentCulture);
-            string percent2 = 0.2.ToString("P0", CultureInfo.CurrentCulture);
-            string num2 = 25.ToString(CultureInfo.CurrentCulture);
+            string number20 = 20.ToString(CultureInfo.CurrentCulture);
+            string percent20 = 0.2.ToString("P0", CultureInfo.CurrentCulture);
+            string number25 = 25.ToString(CultureInfo.CurrentCulture);
             string percent25 = 0.25.ToString("P0", CultureInfo.CurrentCulture);
-            string num3 = 40.ToString(CultureInfo.CurrentCulture);
-            string percent4 = 0.4.ToString("P0", CultureInfo.CurrentCulture);
-            string num4 = 50.ToString(CultureInfo.CurrentCulture);
-            string percent5 = 0.5.ToString("P0", CultureInfo.CurrentCulture);
-            string num5 = 60.ToString(CultureInfo.CurrentCulture);
-            string percent6 = 0.6.ToString("P0", CultureInfo.CurrentCulture);
-            string num6 = 70.ToString(CultureInfo.CurrentCulture);
+            string number40 = 40.ToString(CultureInfo.CurrentCulture);
+            string percent40 = 0.4.ToString("P0", CultureInfo.CurrentCulture);
+            string number50 = 50.ToString(CultureInfo.CurrentCulture);
+            string percent50 = 0.5.ToString("P0", CultureInfo.CurrentCulture);
+            string number60 = 60.ToString(CultureInfo.CurrentCulture);
+            string percent60 = 0.6.ToString("P0", CultureInfo.CurrentCulture);
+            string number70 = 70.ToString(CultureInfo.CurrentCulture);
             string percent75 = 0.75.ToString("P0", CultureInfo.CurrentCulture);
-            string percent8 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
-            string percent8_100 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
+            string percent80 = 0.8.ToString("P0", CultureInfo.CurrentCulture);
             string percent100 = 1.0.ToString("P0", CultureInfo.CurrentCulture);
 
-            string Range1 = String1 + "-" + percent2;
-            string Range2 = percent1 + "-" + percent2;
-            string Range20_40 = num1 + "-" + percent4;
-            string Range20_40_percent = percent2 + "-" + percent4;
-            string Range40_60 = num3 + "-" + percent6;
-            string Range40_60_percent = percent4 + "-" + percent6;
-            string Range60_80 = num5 + "-" + percent8;
-            string Range60_80_percent = percent6 + "-" + percent8;
-            string Range80_100 = percent8_100 + "-" + percent100;
-            string Range80_100_percent = percent8 + "-" + percent100;
-            string num2_100 = num1 + "-" + percent100;
-            string percentage20_100 = percent2 + "-" + percent100;
-            string String1_25 = String1 + "-" + percent25;
-            string percent1_25 = percent1 + "-" + percent25;
-            string num3_25 = num2 + "-" + percent5;
-            string num1_20_percent = percent25 + "-" + percent5;
-            string num2_50 = num4 + "-" + percent75;
-            string second_percent = percent5 + "-" + percent75;
-            string num5_100 = num6 + "-" + percent100;
+            string Range1_20 = number1 + "-" + percent20;
+            string Range1_20_percent = percent1 + "-" + percent20;
+            string Range20_40 = number20 + "-" + percent40;
+            string Range20_40_percent = percent20 + "-" + percent40;
+            string Range40_60 = number40 + "-" + percent60;
+            string Range40_60_percent = percent40 + "-" + percent60;
+            string Range60_80 = number60 + "-" + percent80;
+            string Range60_80_percent = percent60 + "-" + percent80;
+            string Range80_100 = percent80 + "-" + percent100;
+            string Range80_100_percent = percent80 + "-" + percent100;
+            string Range20_100 = number20 + "-" + percent100;
+            string Range20_100_percent = percent20 + "-" + percent100;
+            string Range1_25 = number1 + "-" + percent25;
+            string Range1_25_percent = percent1 + "-" + percent25;
+            string Range25_50 = number25 + "-" + percent50;
+            string Range25_50_percent = percent25 + "-" + percent50;
+            string Range50_75 = number50 + "-" + percent75;
+            string Range50_75_percent = percent50 + "-" + percent75;
+            string Range70_100 = number70 + "-" + percent100;
             string percent75_100 = percent75 + "-" + percent100;
 
             cpuReport.CpuConsumption[curCpuPercentage] = new Tuple<string, double>(curCpuPercentage, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_0_Pct", "0")) / 100.0);
-            cpuReport.CpuConsumption[Range1] = new Tuple<string, double>(Range2, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_1_20_Pct", "0")) / 100.0);
+            cpuReport.CpuConsumption[Range1_20] = new Tuple<string, double>(Range1_20_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_1_20_Pct", "0")) / 100.0);
             cpuReport.CpuConsumption[Range20_40] = new Tuple<string, double>(Range20_40_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_20_40_Pct", "0")) / 100.0);
             cpuReport.CpuConsumption[Range40_60] = new Tuple<string, double>(Range40_60_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_40_60_Pct", "0")) / 100.0);
             cpuReport.CpuConsumption[Range60_80] = new Tuple<string, double>(Range60_80_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "CPU_60_80_Pct", "0")) / 100.0);
@@ -368,13 +367,13 @@ namespace RalveZa.UI.Models
             total += double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "PQL_5_10_Pct", "0.0"), CultureInfo.InvariantCulture);
             total += double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "PQL_10_20_Pct", "0.0"), CultureInfo.InvariantCulture);
 
-            cpuReport.ProcessorQueueLength[Range1] = new Tuple<string, double>(Range2, total);
-            cpuReport.ProcessorQueueLength[num2_100] = new Tuple<string, double>(percentage20_100, double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "PQL_GT20_Pct", "0.0"), CultureInfo.InvariantCulture));
+            cpuReport.ProcessorQueueLength[Range1_20] = new Tuple<string, double>(Range1_20_percent, total);
+            cpuReport.ProcessorQueueLength[Range20_100] = new Tuple<string, double>(Range20_100_percent, double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "PQL_GT20_Pct", "0.0"), CultureInfo.InvariantCulture));
             cpuReport.CpuDynamicFrequencyScaling[curCpuPercentage] = new Tuple<string, double>(curCpuPercentage, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_0_Pct", "0")) / 100.0);
-            cpuReport.CpuDynamicFrequencyScaling[String1_25] = new Tuple<string, double>(percent1_25, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_1_25_Pct", "0")) / 100.0);
-            cpuReport.CpuDynamicFrequencyScaling[num3_25] = new Tuple<string, double>(num1_20_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_25_50_Pct", "0")) / 100.0);
-            cpuReport.CpuDynamicFrequencyScaling[num2_50] = new Tuple<string, double>(second_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_50_75_Pct", "0")) / 100.0);
-            cpuReport.CpuDynamicFrequencyScaling[num5_100] = new Tuple<string, double>(percent75_100, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_75_100_Pct", "0")) / 100.0);
+            cpuReport.CpuDynamicFrequencyScaling[Range1_25] = new Tuple<string, double>(Range1_25_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_1_25_Pct", "0")) / 100.0);
+            cpuReport.CpuDynamicFrequencyScaling[Range25_50] = new Tuple<string, double>(Range25_50_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_25_50_Pct", "0")) / 100.0);
+            cpuReport.CpuDynamicFrequencyScaling[Range50_75] = new Tuple<string, double>(Range50_75_percent, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_50_75_Pct", "0")) / 100.0);
+            cpuReport.CpuDynamicFrequencyScaling[Range70_100] = new Tuple<string, double>(percent75_100, int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "Throttle_75_100_Pct", "0")) / 100.0);
 
             cpuReport.CpuScale["C0"] = new Tuple<string, double>("C0", int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "C0_State_Pct", "0")) / 100.0);
             cpuReport.CpuScale["C1"] = new Tuple<string, double>("C1", int.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, "C1_State_Pct", "0")) / 100.0);
@@ -383,7 +382,7 @@ namespace RalveZa.UI.Models
 
             // replace tokens
             description = TokenHelper.ReplaceToken(description, "{%highconsumptiontime%}", cpuReport.CpuConsumption[Range80_100].Item2.ToString("P0", CultureInfo.CurrentUICulture));
-            description = TokenHelper.ReplaceToken(description, "{%maxutilcore%}", (maxAvgTreeadCount + 1).ToString());
+            description = TokenHelper.ReplaceToken(description, "{%maxutilcore%}", (maxAvgUtilizationIndex + 1).ToString());
             description = TokenHelper.ReplaceToken(description, "{%maxavgutil%}", maxAvgUtilization.ToString("P0", CultureInfo.CurrentUICulture));
 
             cpuReport.Description = description;
@@ -405,7 +404,7 @@ namespace RalveZa.UI.Models
                 AveragePagingPerSecond = pagesPerSec
             };
 
-            string accessibilityLessThanThreeGB = Resources.ResourceManager.GetString("A11y_Analystics_GreaterThan_ThreeGB", Resources.Culture);
+            string accessibilityGreaterThanThreeGB = Resources.ResourceManager.GetString("A11y_Analystics_GreaterThan_ThreeGB", Resources.Culture);
 
             var memAvailableMappings = new Dictionary<string, List<string>>()
             {
@@ -427,7 +426,7 @@ namespace RalveZa.UI.Models
                     sum += double.Parse(this._ddvSystemReportReader.GetValue(hardwareInfo, memAvailableValue, "0.0"), CultureInfo.InvariantCulture) / 100.0;
                 }
 
-                var memAvailableValueTuple = new Tuple<string, double>(memAvailableMapping.Key == "GT-3 GB" ? accessibilityLessThanThreeGB : memAvailableMapping.Key, sum);
+                var memAvailableValueTuple = new Tuple<string, double>(memAvailableMapping.Key == "GT-3 GB" ? accessibilityGreaterThanThreeGB : memAvailableMapping.Key, sum);
 
                 memReport.MemAvailable[memAvailableMapping.Key] = memAvailableValueTuple;
             }
