@@ -71,7 +71,7 @@ namespace RalveZa.UI
             if (isGUI)
             {
                 TelemetryService.ApplicationClosed();
-                ClientAnnunciatorService.CloseServiceeListenerChannel();
+                ClientAnnunciatorService.CloseServiceListenerChannel();
             }
 
             base.OnExit(sender, e);

@@ -164,7 +164,7 @@ namespace RalveZa.UI.Helpers
                 return;
             }
 
-            RalveZaConfigurationSerivce.StartSSBTimer("StickyBanners", key, _DurationMap[key], overwrite);
+            RalveZaConfigurationService.StartSSBTimer("StickyBanners", key, _DurationMap[key], overwrite);
         }
     }
 }

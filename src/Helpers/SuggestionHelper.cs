@@ -169,7 +169,7 @@ namespace RalveZa.UI.Helpers
                 return;
             }
 
-            RalveZaConfigurationSerivce.StartSSBTimer("Suggestions", key, Convert.ToInt32(duration), overwrite);
+            RalveZaConfigurationService.StartSSBTimer("Suggestions", key, Convert.ToInt32(duration), overwrite);
         }
     }
 }

@@ -20,12 +20,12 @@ namespace RalveZa.UI.Services
         private static readonly ILog _Logger = LogManager.GetLogger(typeof(ClientAnnunciatorService));
         private static IClientAnnunciator _clientAnnunciator = null;
         private static MessageListenerHost _messageListenerHost = null;
-        private static ServiceMessageListener _serviceMessageListner = null;
+        private static ServiceMessageListener _serviceMessageListener = null;
         private static RalveZaClient _theDoClient = null;
 
         private static IClientAnnunciator ClientAnnunciator => _clientAnnunciator ?? (_clientAnnunciator = TheDoClient.Create<IClientAnnunciator>(new ClientInfo(App.RalveZaClientName, App.CurrentVersion)));
         private static MessageListenerHost MessageListenerHost => _messageListenerHost ?? (_messageListenerHost = new MessageListenerHost((IMessageListener)GetServiceMessageListener));
-        private static ServiceMessageListener GetServiceMessageListener => _serviceMessageListner ?? (_serviceMessageListner = new ServiceMessageListener(new MessageDispatcher(message =>
+        private static ServiceMessageListener GetServiceMessageListener => _serviceMessageListener ?? (_serviceMessageListener = new ServiceMessageListener(new MessageDispatcher(message =>
         {
             return (ReadMessage(message));
         })));
@@ -36,10 +36,10 @@ namespace RalveZa.UI.Services
         {
             try
             {
-                var messageListner = GetServiceMessageListener;
+                var messageListener = GetServiceMessageListener;
                 var clientDescriptor = MessageListenerHost.Open();
                 var connectionContext = ClientAnnunciator.RegisterClient(clientDescriptor);
-                messageListner.Attach(new ValidateMessageBehavior(connectionContext));
+                messageListener.Attach(new ValidateMessageBehavior(connectionContext));
             }
             catch (Exception e)
             {
@@ -86,7 +86,7 @@ namespace RalveZa.UI.Services
             return true;
         }
 
-        public static void CloseServiceeListenerChannel()
+        public static void CloseServiceListenerChannel()
         {
             try
             {

@@ -21,7 +21,7 @@ namespace RalveZa.UI.Services
 
         private bool _adaptiveBatteryPluginAvailability;
         private DynamicChargeStatus _dynamicChargePluginStatus;
-        private AdaptiveBatteryStatus _adaptiveBatteryPluinStatus;
+        private AdaptiveBatteryStatus _adaptiveBatteryPluginStatus;
         private bool _isEnabled;
 
         private bool _adaptiveBatteryEnabled;
@@ -65,8 +65,8 @@ namespace RalveZa.UI.Services
 
         public AdaptiveBatteryStatus AdaptiveBatteryPluginStatus
         {
-            get { return _adaptiveBatteryPluinStatus; }
-            set { _adaptiveBatteryPluinStatus = value; }
+            get { return _adaptiveBatteryPluginStatus; }
+            set { _adaptiveBatteryPluginStatus = value; }
         }
         #endregion
 
@@ -78,7 +78,7 @@ namespace RalveZa.UI.Services
             {
                 _dynamicChargeFailureInfoText = string.Empty;
                 _isDynamicChargeInSoftDependencyFailure = false;
-                _adaptiveBatteryPluinStatus = CheckAdaptiveBatteryPluginAvailable();
+                _adaptiveBatteryPluginStatus = CheckAdaptiveBatteryPluginAvailable();
                 _dynamicChargePluginStatus = CheckDynamicChargePluginAvailable();
                 _isEnabled = _adaptiveBatteryEnabled || _dynamicChargeEnabled;
             }
@@ -171,11 +171,11 @@ namespace RalveZa.UI.Services
             {
                 var isAvailable = false;
                 var isLockedOut = false;
-                _adaptiveBatteryPluinStatus = CheckAdaptiveBatteryPluginAvailable();
+                _adaptiveBatteryPluginStatus = CheckAdaptiveBatteryPluginAvailable();
                 _dynamicChargePluginStatus = CheckDynamicChargePluginAvailable();
                 // if there is no plugins that are working then return false
                 if( (_dynamicChargePluginStatus != Models.DynamicChargeStatus.Normal) && 
-                    (_adaptiveBatteryPluinStatus != Models.AdaptiveBatteryStatus.Normal))
+                    (_adaptiveBatteryPluginStatus != Models.AdaptiveBatteryStatus.Normal))
                 {
                     return false;
                 }
@@ -279,7 +279,7 @@ namespace RalveZa.UI.Services
             var isLockedOut = false;
             // determine if plugins' global state is locked
             if (((_dynamicChargePluginStatus != Models.DynamicChargeStatus.Normal) && _adaptiveBatteryLocked)
-                || ((_adaptiveBatteryPluinStatus != Models.AdaptiveBatteryStatus.Normal) && _dynamicChargeLocked)
+                || ((_adaptiveBatteryPluginStatus != Models.AdaptiveBatteryStatus.Normal) && _dynamicChargeLocked)
                 || (_dynamicChargeLocked && _adaptiveBatteryLocked))
             {
                 isLockedOut = true;

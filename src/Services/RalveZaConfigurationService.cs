@@ -10,9 +10,9 @@ namespace RalveZa.UI.Services
     /// <summary>
     /// Class to manage the communication with RalveZaConfiguration plugin.
     /// </summary>
-    public class RalveZaConfigurationSerivce : BaseCoreService
+    public class RalveZaConfigurationService : BaseCoreService
     {
-        private static readonly ILog _Logger = LogManager.GetLogger(typeof(RalveZaConfigurationSerivce));
+        private static readonly ILog _Logger = LogManager.GetLogger(typeof(RalveZaConfigurationService));
         private static IRalveZaConfiguration _ralveZaConfiguration = null;
 
         private static IRalveZaConfiguration RalveZaConfiguration => _ralveZaConfiguration ?? (_ralveZaConfiguration = TheDoClient.Create<IRalveZaConfiguration>(new ClientInfo(App.RalveZaClientName, App.CurrentVersion)));

@@ -62,7 +62,7 @@ namespace RalveZa.UI.ViewModels
 
             ShowOptimizeNetworkTrafficConfigure = OptimizeNetworkTrafficEnabled;
 
-            string[] betaFeatureList = RalveZaConfigurationSerivce.RetrieveBetaFeaturesList();
+            string[] betaFeatureList = RalveZaConfigurationService.RetrieveBetaFeaturesList();
             if (betaFeatureList != null)
             {
                 foreach (string betaFeature in betaFeatureList)

@@ -144,10 +144,10 @@ namespace RalveZa.UI.ViewModels
         public bool ShowBetaFeatures
         {
             get {
-                bool showBetaFeatures = RalveZaConfigurationSerivce.ShowBetaFeatures();
+                bool showBetaFeatures = RalveZaConfigurationService.ShowBetaFeatures();
                 if (showBetaFeatures)
                 {
-                    string[] betaFeatureList = RalveZaConfigurationSerivce.RetrieveBetaFeaturesList();
+                    string[] betaFeatureList = RalveZaConfigurationService.RetrieveBetaFeaturesList();
                     string betaFeature = Array.Find(betaFeatureList, element => element == "INetwork.OptimizeTraffic");
                     showBetaFeatures = !string.IsNullOrEmpty(betaFeature);
                     if (showBetaFeatures)

@@ -340,7 +340,7 @@ namespace RalveZa.UI.ViewModels
                 var localSettings = ApplicationData.Current.LocalSettings;
                 if (string.IsNullOrEmpty(localSettings.Values["UiHasLaunched"] as string))
                 {
-                    RalveZaConfigurationSerivce.SetGUIOnboardingCompleted();
+                    RalveZaConfigurationService.SetGUIOnboardingCompleted();
                     localSettings.Values["UiHasLaunched"] = "true";
                 }
             }
@@ -461,7 +461,7 @@ namespace RalveZa.UI.ViewModels
             {
                 var networkService = new NetworkService();
                 networkService.InitValues();
-                return RalveZaConfigurationSerivce.ShowBetaFeatures() && networkService.IsEnabled && RalveZaConfigurationSerivce.RetrieveBetaFeaturesList().Length > 0;
+                return RalveZaConfigurationService.ShowBetaFeatures() && networkService.IsEnabled && RalveZaConfigurationService.RetrieveBetaFeaturesList().Length > 0;
             }
         }
 
