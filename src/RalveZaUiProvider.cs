@@ -52,7 +52,7 @@ namespace RalveZa.UI
             { ProximityExternalMonitorToastInvoke, "GoToProximityExternalScreenSetting" },
             { ProximityWalkAwayLockToastInvoke, "GoToProximityWalkAwayLockSetting" },
             { AnalysisWorkloadCompleteToastInvoke, "DisplayWorkloadAnalysisReportView"},
-            { AnalysisStstemCompleteToastInvoke, "DisplaySystemAnalysisReportView"},
+            { AnalysisSystemCompleteToastInvoke, "DisplaySystemAnalysisReportView"},
             { PrivacyTutorialToastInvoke, "DisplayPrivacyTutorialView" },
             { PrivacySafeScreenTutorialToastInvoke, "DisplayPrivacySafeScreenTutorialView" },
             {NetworkBetterScoringToastInvoke, "DisplayNetworkSettingPage"}
@@ -68,7 +68,7 @@ namespace RalveZa.UI
         private const string ProximityExternalMonitorToastInvoke = "proximityExternalMonitorToastInvoke";
         private const string ProximityWalkAwayLockToastInvoke = "proximityWalkAwayLockToastInvoke";
         private const string AnalysisWorkloadCompleteToastInvoke = "analysisWorkloadCompleteToastInvoke";
-        private const string AnalysisStstemCompleteToastInvoke = "analysisSystemCompleteToastInvoke";
+        private const string AnalysisSystemCompleteToastInvoke = "analysisSystemCompleteToastInvoke";
         internal const string PrivacyTutorialToastInvoke = "privacyTutorialToastInvoke";
         internal const string PrivacySafeScreenTutorialToastInvoke = "privacySafeScreenTutorialToastInvoke";
         internal const string NetworkBetterScoringToastInvoke = "networkBetterScoringToastInvoke";
@@ -320,9 +320,9 @@ namespace RalveZa.UI
                     toastActionsCustom.Buttons.Add(GetToastButton(toastModel, toastButtonModel));
                 }
 
-                foreach (var toastContextMenuItemModle in toastModel.ContextMenu)
+                foreach (var toastContextMenuItemModel in toastModel.ContextMenu)
                 {
-                    toastActionsCustom.ContextMenuItems.Add(GetToastContextMenuItem(toastModel, toastContextMenuItemModle));
+                    toastActionsCustom.ContextMenuItems.Add(GetToastContextMenuItem(toastModel, toastContextMenuItemModel));
                 }
 
                 return toastActionsCustom;
