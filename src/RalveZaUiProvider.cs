@@ -147,8 +147,8 @@ namespace RalveZa.UI
                         {
                             Windows.Storage.ApplicationDataContainer localSettings = Windows.Storage.ApplicationData.Current.LocalSettings;
 
-                            if (localSettings.Values["UiHasLaunched"] is String uiHasLaunch2 && !String.IsNullOrEmpty(uiHasLaunch2) &&
-                                uiHasLaunch2.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase))
+                            if (localSettings.Values["UiHasLaunched"] is String uiHasLaunched && !String.IsNullOrEmpty(uiHasLaunched) &&
+                                uiHasLaunched.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 _Logger.Info("OnBoarding toast has been shown, skip it");
                                 continue;

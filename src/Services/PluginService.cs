@@ -23,10 +23,10 @@ namespace RalveZa.UI.Services
             {
                 _plugins = new ObservableCollection<Plugin>();
 
-                var ptPlugin = new AppPerformancePlugin();
-                if (ptPlugin.IsAvailable)
+                var appPerformancePlugin = new AppPerformancePlugin();
+                if (appPerformancePlugin.IsAvailable)
                 {
-                    _plugins.Add(ptPlugin);
+                    _plugins.Add(appPerformancePlugin);
                 }
 
                 var audioPlugin = new AudioPlugin();
@@ -41,10 +41,10 @@ namespace RalveZa.UI.Services
                     _plugins.Add(proximityPlugin);
                 }
 
-                var tupPlugin = new SmartPowerPlugin();
-                if (tupPlugin.IsAvailable)
+                var smartPowerPlugin = new SmartPowerPlugin();
+                if (smartPowerPlugin.IsAvailable)
                 {
-                    _plugins.Add(tupPlugin);
+                    _plugins.Add(smartPowerPlugin);
                 }
 
                 var analyticsPlugin = new AnalyticsPlugin();
