@@ -148,7 +148,7 @@ namespace RalveZa.UI
                             Windows.Storage.ApplicationDataContainer localSettings = Windows.Storage.ApplicationData.Current.LocalSettings;
 
                             if (localSettings.Values["UiHasLaunched"] is String uiHasLaunched && !String.IsNullOrEmpty(uiHasLaunched) &&
-                                uiHasLaunched.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase))
+                                uiHasLaunched.Equals("true", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 _Logger.Info("OnBoarding toast has been shown, skip it");
                                 continue;
@@ -498,7 +498,7 @@ namespace RalveZa.UI
                             {
                                 adaptiveSubgroup.Children.Add(new AdaptiveText()
                                 {
-                                    Text = (BindableString)GetDisplayText(toastModel, adaptiveText.Text),
+                                    Text = GetDisplayText(toastModel, adaptiveText.Text),
                                     HintAlign = GetAdaptiveTextAlign(adaptiveText.HintAlign),
                                     HintMaxLines = adaptiveText.HintMaxLines,
                                     HintMinLines = adaptiveText.HintMinLines,

@@ -24,7 +24,7 @@ namespace RalveZa.UI.Services
         private static RalveZaClient _theDoClient = null;
 
         private static IClientAnnunciator ClientAnnunciator => _clientAnnunciator ?? (_clientAnnunciator = TheDoClient.Create<IClientAnnunciator>(new ClientInfo(App.RalveZaClientName, App.CurrentVersion)));
-        private static MessageListenerHost MessageListenerHost => _messageListenerHost ?? (_messageListenerHost = new MessageListenerHost((IMessageListener)GetServiceMessageListener));
+        private static MessageListenerHost MessageListenerHost => _messageListenerHost ?? (_messageListenerHost = new MessageListenerHost(GetServiceMessageListener));
         private static ServiceMessageListener GetServiceMessageListener => _serviceMessageListener ?? (_serviceMessageListener = new ServiceMessageListener(new MessageDispatcher(message =>
         {
             return (ReadMessage(message));

@@ -68,7 +68,7 @@ namespace RalveZa.UI.Services
             {
                 try
                 {
-                    return (bool)(_EnablePrivacyNotifications ?? (bool)(_EnablePrivacyNotifications = (bool)GetSettingValue("IPrivacy.EnablePrivacyNotifications")));
+                    return (bool)(_EnablePrivacyNotifications ?? (_EnablePrivacyNotifications = (bool)GetSettingValue("IPrivacy.EnablePrivacyNotifications")));
                 }
                 catch (Exception ex)
                 {
@@ -99,7 +99,7 @@ namespace RalveZa.UI.Services
             {
                 try
                 {
-                    return (bool)(_EnablePrivacyNotificationsLocked ?? (bool)(_EnablePrivacyNotificationsLocked = GetSettingLocked("IPrivacy.EnablePrivacyNotifications")));
+                    return (bool)(_EnablePrivacyNotificationsLocked ?? (_EnablePrivacyNotificationsLocked = GetSettingLocked("IPrivacy.EnablePrivacyNotifications")));
                 }
                 catch (Exception ex)
                 {
