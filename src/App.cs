@@ -174,7 +174,7 @@ namespace RalveZa.UI {
         #endregion
 
         private void BringAppToForeground() {
-            IEventAggregator aggregator = IoC.Get<IEventAggregator>(); ;
+            IEventAggregator aggregator = IoC.Get<IEventAggregator>();
             aggregator.PublishOnUIThread("BringToForeground");
         }
 

@@ -52,7 +52,7 @@ namespace RalveZa.UI
             base.OnStartup(sender, e);
 
 
-            isGUI = ((e.Args.Length == 0));
+            isGUI = e.Args.Length == 0;
             if (isGUI)
             {
                 SplashSingleton.Instance.Splash.Show();

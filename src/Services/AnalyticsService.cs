@@ -103,7 +103,7 @@ namespace RalveZa.UI.Services
         /// </summary>
         public static string GetWorkloadReport()
         {
-            return Analytics?.GetWorkloadReport()?? null;
+            return Analytics?.GetWorkloadReport();
         }
 
         #endregion
@@ -114,7 +114,7 @@ namespace RalveZa.UI.Services
         /// </summary>
         public static List<SystemReport> GetSystemReports()
         {
-            return Analytics?.GetSystemReports() ?? null;
+            return Analytics?.GetSystemReports();
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace RalveZa.UI.Services
         private static MessageListenerHost MessageListenerHost => _messageListenerHost ?? (_messageListenerHost = new MessageListenerHost(GetServiceMessageListener));
         private static ServiceMessageListener GetServiceMessageListener => _serviceMessageListener ?? (_serviceMessageListener = new ServiceMessageListener(new MessageDispatcher(message =>
         {
-            return (ReadMessage(message));
+            return ReadMessage(message);
         })));
         public static RalveZaClient TheDoClient => _theDoClient ?? (_theDoClient = new RalveZaClient("CommandRouter", true));
 
