@@ -52,7 +52,7 @@ namespace RalveZa.UI
             { ProximityExternalMonitorToastInvoke, "GoToProximityExternalScreenSetting" },
             { ProximityWalkAwayLockToastInvoke, "GoToProximityWalkAwayLockSetting" },
             { AnalysisWorkloadCompleteToastInvoke, "DisplayWorkloadAnalysisReportView"},
-            { AnalysisStstemCompleteToastInvoke, "DisplaySystemAnalysisReportView"},
+            { AnalysisSystemCompleteToastInvoke, "DisplaySystemAnalysisReportView"},
             { PrivacyTutorialToastInvoke, "DisplayPrivacyTutorialView" },
             { PrivacySafeScreenTutorialToastInvoke, "DisplayPrivacySafeScreenTutorialView" },
             {NetworkBetterScoringToastInvoke, "DisplayNetworkSettingPage"}
@@ -68,7 +68,7 @@ namespace RalveZa.UI
         private const string ProximityExternalMonitorToastInvoke = "proximityExternalMonitorToastInvoke";
         private const string ProximityWalkAwayLockToastInvoke = "proximityWalkAwayLockToastInvoke";
         private const string AnalysisWorkloadCompleteToastInvoke = "analysisWorkloadCompleteToastInvoke";
-        private const string AnalysisStstemCompleteToastInvoke = "analysisSystemCompleteToastInvoke";
+        private const string AnalysisSystemCompleteToastInvoke = "analysisSystemCompleteToastInvoke";
         internal const string PrivacyTutorialToastInvoke = "privacyTutorialToastInvoke";
         internal const string PrivacySafeScreenTutorialToastInvoke = "privacySafeScreenTutorialToastInvoke";
         internal const string NetworkBetterScoringToastInvoke = "networkBetterScoringToastInvoke";
@@ -147,8 +147,8 @@ namespace RalveZa.UI
                         {
                             Windows.Storage.ApplicationDataContainer localSettings = Windows.Storage.ApplicationData.Current.LocalSettings;
 
-                            if (localSettings.Values["UiHasLaunched"] is String uiHasLaunch2 && !String.IsNullOrEmpty(uiHasLaunch2) &&
-                                uiHasLaunch2.ToString().Equals("true", StringComparison.InvariantCultureIgnoreCase))
+                            if (localSettings.Values["UiHasLaunched"] is String uiHasLaunched && !String.IsNullOrEmpty(uiHasLaunched) &&
+                                uiHasLaunched.Equals("true", StringComparison.InvariantCultureIgnoreCase))
                             {
                                 _Logger.Info("OnBoarding toast has been shown, skip it");
                                 continue;
@@ -320,9 +320,9 @@ namespace RalveZa.UI
                     toastActionsCustom.Buttons.Add(GetToastButton(toastModel, toastButtonModel));
                 }
 
-                foreach (var toastContextMenuItemModle in toastModel.ContextMenu)
+                foreach (var toastContextMenuItemModel in toastModel.ContextMenu)
                 {
-                    toastActionsCustom.ContextMenuItems.Add(GetToastContextMenuItem(toastModel, toastContextMenuItemModle));
+                    toastActionsCustom.ContextMenuItems.Add(GetToastContextMenuItem(toastModel, toastContextMenuItemModel));
                 }
 
                 return toastActionsCustom;
@@ -498,7 +498,7 @@ namespace RalveZa.UI
                             {
                                 adaptiveSubgroup.Children.Add(new AdaptiveText()
                                 {
-                                    Text = (BindableString)GetDisplayText(toastModel, adaptiveText.Text),
+                                    Text = GetDisplayText(toastModel, adaptiveText.Text),
                                     HintAlign = GetAdaptiveTextAlign(adaptiveText.HintAlign),
                                     HintMaxLines = adaptiveText.HintMaxLines,
                                     HintMinLines = adaptiveText.HintMinLines,
