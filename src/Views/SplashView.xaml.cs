@@ -40,10 +40,10 @@ namespace RalveZa.UI.Views
         /// <summary>
         /// This delayed the close by even though initiated by an external call
         /// </summary>
-        /// <param name="fadeoutTimtout"></param>
-        public async void Close(TimeSpan fadeoutTimtout)
+        /// <param name="fadeoutTimeout"></param>
+        public async void Close(TimeSpan fadeoutTimeout)
         {
-            await Task.Delay(fadeoutTimtout);
+            await Task.Delay(fadeoutTimeout);
             Close();
         }
     }
