@@ -16,7 +16,7 @@ namespace RalveZa.UI.Views
         {
             if (!SystemParameters.HighContrast)
             {
-                foreach (ComboBoxItem item in cmbLockTimer.Items)
+                foreach (ComboBoxItem item in cmbReportCount.Items)
                 {
                     item.KeyDown += ReportCountItem_KeyDown;
                 }
@@ -25,7 +25,7 @@ namespace RalveZa.UI.Views
 
         private void ReportCount_DropDownClosed(object sender, System.EventArgs e)
         {
-            foreach (ComboBoxItem item in cmbLockTimer.Items)
+            foreach (ComboBoxItem item in cmbReportCount.Items)
             {
                 item.KeyDown -= ReportCountItem_KeyDown;
             }
@@ -36,7 +36,7 @@ namespace RalveZa.UI.Views
             if (Key.Space == e.Key || Key.Return == e.Key)
             {
                 e.Handled = true;
-                cmbLockTimer.IsDropDownOpen = true;
+                cmbReportCount.IsDropDownOpen = true;
             }
         }
 
@@ -46,7 +46,7 @@ namespace RalveZa.UI.Views
             if (Key.Space == e.Key && null != (comboBoxItem = sender as ComboBoxItem))
             {
                 e.Handled = true;
-                cmbLockTimer.IsDropDownOpen = false;
+                cmbReportCount.IsDropDownOpen = false;
                 comboBoxItem.IsSelected = true;
             }
         }
