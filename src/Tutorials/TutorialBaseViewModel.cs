@@ -420,13 +420,13 @@ namespace RalveZa.UI.Tutorials
         /// </param>
         private void UpdateProgressButtonTitle(int progress)
         {
-            if (progress == 0)
+            if (progress == MinProgress)
             {
                 ProgressButtonText = ShowGetStartedInFirstSlide ? 
                     Resources.ProgressButton_Title_Started : 
                     Resources.ProgressButton_Title_Next;
             }
-            else if (progress > 0 && progress < MaxProgress)
+            else if (progress > MinProgress && progress < MaxProgress)
             {
                 ProgressButtonText = Resources.ProgressButton_Title_Next;
             }
@@ -442,9 +442,9 @@ namespace RalveZa.UI.Tutorials
         /// </summary>
         public void UpdateProgressButtonRect(int progress)
         {
-            if (progress < 0)
+            if (progress < MinProgress)
             {
-                Progress = 0;
+                Progress = MinProgress;
                 return;
             }
             if (progress > MaxProgress)
