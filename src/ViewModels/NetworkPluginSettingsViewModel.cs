@@ -180,15 +180,15 @@ namespace RalveZa.UI.ViewModels
                 _view = (NetworkPluginSettingsView)view;
 
                 // Set up drag and method overrides
-                dragManager = new ListViewDragDropManager<NetworkTrafficModel>(_view.Prioritys);
-                dragManager.ListView = _view.Prioritys;
+                dragManager = new ListViewDragDropManager<NetworkTrafficModel>(_view.Priorities);
+                dragManager.ListView = _view.Priorities;
                 dragManager.ShowDragAdorner = true;
                 dragManager.DragAdornerOpacity = 0.7;
 
                 // setup custom drag-drop events
                 dragManager.ProcessDrop += DragManagerProcessDrop;
-                _view.Prioritys.DragEnter += new DragEventHandler(OnListViewDragEnter);
-                _view.Prioritys.Drop += new DragEventHandler(OnListViewDrop);
+                _view.Priorities.DragEnter += new DragEventHandler(OnListViewDragEnter);
+                _view.Priorities.Drop += new DragEventHandler(OnListViewDrop);
 
                 // clear New Feature Indicator
                 SuggestionHelper.SetStatus(SuggestionId.Network_SwitchToControl, DisplayableElementStatus.NotDisplayed);
@@ -417,7 +417,7 @@ namespace RalveZa.UI.ViewModels
                 return;
             }
 
-            if (sender == _view.Prioritys)
+            if (sender == _view.Priorities)
             {
                 if (!dragManager.IsDragInProgress)
                 {
